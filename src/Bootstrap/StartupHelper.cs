@@ -1,0 +1,11 @@
+namespace Bootstrap
+{
+    internal class StartupHelper
+    {
+        internal static void Initialize()
+        {
+        }
+
+        private static bool initialized;
+    }
+}

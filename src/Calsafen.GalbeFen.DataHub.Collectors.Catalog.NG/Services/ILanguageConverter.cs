@@ -1,0 +1,7 @@
+namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Services
+{
+    public interface ILanguageConverter
+    {
+        string GetDisplayName(int language);
+    }
+}
