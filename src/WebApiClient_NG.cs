@@ -3,7 +3,6 @@ namespace ldBoRbm22JxUBSmLX19
     using Calsafen.GalbeFen.DataHub.Agent.Shared;
     using Calsafen.GalbeFen.DataHub.Agent.Shared.Interfaces;
     using IgnoreReasons;
-    using pHtPZ6CGJ59XGlU1xeB;
     using log4net;
     using Newtonsoft.Json;
     using System;
@@ -69,7 +68,7 @@ namespace ldBoRbm22JxUBSmLX19
         /// <returns>Fingerprint matches.</returns>
         public async Task<List<TFingerprintMatch>> MatchFingerprintsAsync<TFingerprint, TFingerprintMatch>(string endpointUrl, List<TFingerprint> fingerprints)
         {
-            var address = $"{baseUri.TrimEnd('/')}{endpointUrl}";
+            var address = $"{baseUri.TrimEnd('/')}/{endpointUrl.TrimStart('/')}";
 
             return await SendAsync<List<TFingerprint>, List<TFingerprintMatch>>(fingerprints, address, HttpMethod.Post);
         }
@@ -81,7 +80,7 @@ namespace ldBoRbm22JxUBSmLX19
         /// <returns>Fetched items, or <c>null</c> if the response was empty.</returns>
         public async Task<List<IgnoreReason>> FetchItemsAsync(string endpointUrl)
         {
-            var address = $"{baseUri.TrimEnd('/')}{endpointUrl}";
+            var address = $"{baseUri.TrimEnd('/')}/{endpointUrl.TrimStart('/')}";
 
             var programMatches = await SendAsync<List<IgnoreReasonModel>, List<IgnoreReasonModel>>(null, address, HttpMethod.Post);
 

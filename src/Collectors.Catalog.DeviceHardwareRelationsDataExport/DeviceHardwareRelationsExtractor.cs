@@ -78,11 +78,11 @@ namespace DeviceHardwareCsvExport
             _maxRecordCount = JsonHelper.GetInt(collectorTask.TaskParameters, ParameterNames.FileExportMaxRecordCount, 10_000_000);
             _maxFileSize = JsonHelper.GetInt(collectorTask.TaskParameters, ParameterNames.FileExportMaxSizeMb, 10_000);
             SetCleanupPaths(new());
-            var outputFilter = JsonHelper.GetString(collectorTask.JobParameters, "OutputFilter", null)?.ToLowerInvariant();
-            if (outputFilter == "dhf" || outputFilter == "skus")
-                _outputType = DriverType.CSV;
+            var outputFilter = JsonHelper.GetString(collectorTask.JobParameters, "drivertype", null)?.ToLowerInvariant();
+            if (outputFilter == "mysql" || outputFilter == "mariadb")
+                _outputType = DriverType.MariaDb;
             else
-                _outputType = DriverType.SQL;
+                _outputType = DriverType.SqlServer;
             _connectionString = JsonHelper.GetString(collectorTask.JobParameters, ParameterNames.ConnectionString, null);
 
             if (String.IsNullOrEmpty(ConnectionString))

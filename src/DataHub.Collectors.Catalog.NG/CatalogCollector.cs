@@ -10,21 +10,13 @@ using log4net;
 using log4net.Repository.Hierarchy;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Calsafen.ETL.Lib;
-using Calsafen.ETL.Lib.EtlProcessor;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Status;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Interfaces;
-using Calsafen.GalbeFen.DataHub.Agent.Shared.Models;
-using Calsafen.GalbeFen.DataHub.Agent.Shared.Wrapper;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models;
 using Calsafen.GalbeFen.DataHub.Shared.Enums;
-using Calsafen.GalbeFen.DataHub.Shared.Extensions;
 using Calsafen.GalbeFen.DataHub.Shared.Helpers;
-using Calsafen.GalbeFen.DataHub.Shared.Models.JsonConfigModels;
-using Calsafen.GalbeFen.DataHub.Shared.Models.Persistence.Models.Base;
-using Calsafen.GalbeFen.DataHub.Shared.Plugins;
 
 namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG
 {

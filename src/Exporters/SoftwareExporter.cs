@@ -161,8 +161,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     if (driverType == DriverType.MySql)
                     {
                         // MariaDB
-                        var skipCount = new MySqlParameter { ParameterName = "@skipCount", Value = skipStatementCount };
-                        var takeCount = new MySqlParameter { ParameterName = "@takeCount", Value = (total != 0 && total < fingerprintsBatchSize) ? total : fingerprintsBatchSize };
+                        var skipCount = new MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = skipStatementCount };
+                        var takeCount = new MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = (total != 0 && total < fingerprintsBatchSize) ? total : fingerprintsBatchSize };
 
                         sqlCommand1.Parameters.Add(skipCount);
                         sqlCommand1.Parameters.Add(takeCount);
@@ -172,8 +172,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     else
                     {
                         // SQL Server
-                        var skipCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = "@skipCount", SqlValue = skipStatementCount };
-                        var takeCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = "@takeCount", SqlValue = (total != 0 && total < fingerprintsBatchSize) ? total : fingerprintsBatchSize };
+                        var skipCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = skipStatementCount };
+                        var takeCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = (total != 0 && total < fingerprintsBatchSize) ? total : fingerprintsBatchSize };
 
                         sqlCommand1.Parameters.Add(skipCount);
                         sqlCommand1.Parameters.Add(takeCount);

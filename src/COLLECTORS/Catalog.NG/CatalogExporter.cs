@@ -4,7 +4,6 @@ using Calsafen.ETL.Lib.Definition.DataTable;
 using Calsafen.ETL.Lib.Types;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters.Model;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models.Catalog.Software;
-using Calsafen.GalbeFen.DataHub.Shared.Csv;
 using SoftwareEntities;
 using SoftwareUnspscLinks;
 using System.Collections.Generic;
@@ -223,7 +222,7 @@ namespace CatalogExport
 		private IEnumerable<UnspscEntry> CollectUnspscEntries(Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.Software software, ProductMatch2 matchResult, bool skipSoftwareLink)
 		{
 			List<UnspscEntry> list = new List<UnspscEntry>();
-			var bestMatch = matchResult.Matches?.MaxBy(versionMatch => versionMatch.VendorMatch);
+			var bestMatch = matchResult.Matches?.MaxBy(versionMatch => versionMatch.Confidence);
 			ProductMatch productMatch = bestMatch?.Version?.Product;
 
 			if (productMatch != null)

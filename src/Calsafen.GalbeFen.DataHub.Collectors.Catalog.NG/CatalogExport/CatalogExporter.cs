@@ -76,7 +76,7 @@ internal partial class CatalogExporter
                         var isMissing = software == null;
 
                         ProductRecords.AddRange(EnumerateVulnerabilityRecords(match.Fingerprints, softwareId, match.IgnoreReason));
-                        SoftwareRecords.AddRange(CreateSoftwareRecords(software, match, isMissing));
+                        SoftwareRecords.AddRange(CollectUnspscEntries(software, match, isMissing));
 
                         if (isMissing)
                             continue;

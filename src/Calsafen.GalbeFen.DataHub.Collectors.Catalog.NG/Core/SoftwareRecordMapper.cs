@@ -1,4 +1,3 @@
-using Calsafen.GalbeFen.DataHub.Agent.Shared.Model.Shared.Enums;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters.Model;
 using EmbeddedResources.Decoding;
 
@@ -7,7 +6,7 @@ using System.Linq;
 
 namespace SoftwareMapping
 {
-	class SoftwareRecordMapper:Gl7hv3pVgYYu2enTblI.H5oJHapYuhEvigBeADw
+	class SoftwareRecordMapper:Gl7hv3pVgYYu2enTblI.IFingerprintIdConcludingSource
 	{
 		private readonly Software software;
 

@@ -1,6 +1,6 @@
 using App.Etl.ColumnTypes;
 using DateFormatting;
-using GBqqPvsktOESGZXQcqU;
+using UnspscCategory = UnspscCatalog.UnspscEntry;
 using HardwareProperties;
 using HardwarePropertyValues;
 using HardwareSummaries;
@@ -8,7 +8,7 @@ using HardwareUnspscLinks;
 using IgnoreReasons;
 using ldBoRbm22JxUBSmLX19;
 using Newtonsoft.Json.Linq;
-using oPk54bfRlTpWV2YDP8l;
+using HardwareManufacturer = Manufacturers.Manufacturer;
 using Calsafen.ETL.Lib.Definition.DataTable;
 using Calsafen.ETL.Lib.Types;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors;
@@ -20,7 +20,6 @@ using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models.Catalog;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models.Catalog.Hardware;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Hardware;
-using Calsafen.GalbeFen.DataHub.Shared.Csv;
 using Calsafen.GalbeFen.DataHub.Shared.Helpers;
 using System.Collections.Concurrent;
 using System.Net;
@@ -109,13 +108,13 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             CsvPaths = new List<string>();
 
             string driverType = JsonHelper.GetString(taskToExecutePayLoad.JobParameters, "drivertype", null)?.ToLowerInvariant();
-            if (driverType == "file" || driverType == "hardware_csv")
+            if (driverType == "mysql" || driverType == "mariadb")
             {
-                this.DriverType = DriverType.HardwareCsv;
+                this.DriverType = DriverType.MariaDb;
             }
             else
             {
-                this.DriverType = DriverType.Inventory;
+                this.DriverType = DriverType.SqlServer;
             }
 
             // Config
@@ -719,7 +718,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                             column.IsUnique = true;
                             column.IsNullable = false;
                             break;
-                        case nameof(IgnoreReason.Name):
+                        case nameof(IgnoreReason.Title):
                             column.IsNullable = false;
                             break;
                     }

@@ -117,14 +117,14 @@ public class DeviceHardwareRelationsExporter
             if (driverType == DriverType.MariaDb)
             {
                 viewCommand.CommandText = MariaDbQueries.HardwareRelationsListWithOffset;
-                viewCommand.Parameters.Add(new MySqlParameter { ParameterName = "@offset", Value = offset });
-                viewCommand.Parameters.Add(new MySqlParameter { ParameterName = "@count", Value = total != 0 && total < batchSize ? total : batchSize });
+                viewCommand.Parameters.Add(new MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = offset });
+                viewCommand.Parameters.Add(new MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != 0 && total < batchSize ? total : batchSize });
             }
             else
             {
                 viewCommand.CommandText = SqlServerQueries.HardwareRelationsListWithOffset;
-                viewCommand.Parameters.Add(new SqlParameter { ParameterName = "@offset", SqlValue = offset });
-                viewCommand.Parameters.Add(new SqlParameter { ParameterName = "@count", SqlValue = total != 0 && total < batchSize ? total : batchSize });
+                viewCommand.Parameters.Add(new SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = offset });
+                viewCommand.Parameters.Add(new SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != 0 && total < batchSize ? total : batchSize });
             }
 
             await using DbDataReader viewReader = await viewCommand.ExecuteReaderAsync(cancellationToken);

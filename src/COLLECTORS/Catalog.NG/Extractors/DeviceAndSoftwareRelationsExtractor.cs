@@ -1,7 +1,4 @@
 using log4net;
-using Calsafen.ETL.Lib;
-using Calsafen.ETL.Lib.Definition;
-using Calsafen.ETL.Lib.Definition.ConnectionSettings;
 using Calsafen.ETL.Lib.Definition.DataTable;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Extractor.Enums;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Status;
@@ -12,10 +9,7 @@ using Calsafen.GalbeFen.DataHub.Shared.Helpers;
 using Calsafen.ETL.Lib.Types;
 using System.Data;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters;
-using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Enums;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Extensions;
-using Calsafen.GalbeFen.DataHub.Shared;
-using Calsafen.ETL.Lib.Extensions;
 using App.Etl.ColumnTypes;
 
 namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
@@ -58,12 +52,12 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                 Progress = 50;
             }
 
-            _driverType = (taskToExecutePayLoad.JobParameters.GetString("driver_tyoe")?.ToLowerInvariant()) switch
+            _driverType = (taskToExecutePayLoad.JobParameters.GetString("drivertype")?.ToLowerInvariant()) switch
             {
-                "online" or "sqlserver" => DriverType.SqlServer,
-                _ => DriverType.MySql
+                "mysql" or "mariadb" => DriverType.MySql,
+                _ => DriverType.SqlServer
             };
-            _serverAddress = taskToExecutePayLoad.JobParameters.GetString("server_address");
+            _serverAddress = taskToExecutePayLoad.JobParameters.GetString("ConnectionString");
             if (string.IsNullOrEmpty(_serverAddress))
             {
                 throw new InvalidOperationException("Server address is not set.");

@@ -1,7 +1,7 @@
 using EmbeddedResources.Decoding;
 using ExportModels;
 using Functions;
-using g3KQEtpW4rcSllygcYi;
+using SoftwareIdentities;
 using LicenseSoftwareLinks;
 using Licenses;
 using Manufacturers;
@@ -192,19 +192,27 @@ namespace CatalogExport
 
         private async Task RunAsync()
         {
-            await Task.CompletedTask;
-        }
-        private async Task WriteItemsAsync(int countToWrite = 0)
-        {
-            await Task.CompletedTask;
+            await ExportReportAsync().ConfigureAwait(false);
         }
         private async Task WriteLogAsync(int countToWrite = 0)
         {
-            await Task.CompletedTask;
+            if (VulnerabilityItems.Count > countToWrite)
+            {
+                System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(VulnerabilityItems, ResourceDecryptor.LoadEmbeddedString(987776648 >> 5 ^ 30869710), IsVerbose, ProductName, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                ProductName = swFile.FullName;
+                IsVerbose = true;
+                VulnerabilityItems.Clear();
+            }
         }
         private async Task WriteBatchAsync(int countToWrite = 0)
         {
-            await Task.CompletedTask;
+            if (AliasRecords.Count > countToWrite)
+            {
+                System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(AliasRecords, ResourceDecryptor.LoadEmbeddedString(417103275 ^ 417101591), IncludePatches, ProductPublisher, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                ProductPublisher = swFile.FullName;
+                IncludePatches = true;
+                AliasRecords.Clear();
+            }
         }
     }
 }

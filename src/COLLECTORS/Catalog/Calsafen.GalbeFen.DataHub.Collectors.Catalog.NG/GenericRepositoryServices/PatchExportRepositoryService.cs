@@ -15,7 +15,7 @@ namespace CatalogExport
         private async Task<IList<CveEntity>> FetchCvesAsync()
         {
             string url = string.Concat(GetTenantId().TrimEnd('/'), ResourceDecryptor.LoadEmbeddedString(-1191242686 ^ -1191233044));
-            return await ApiClient.PostAsync<IList<string>, IList<CveEntity>>(NameIdPairs.Select(pair => pair.Key).ToList(), url, ResourceDecryptor.LoadEmbeddedString(-1011433363 ^ -1011421819)).ConfigureAwait(false);
+            return await ApiClient.SendAsync<IList<string>, IList<CveEntity>>(NameIdPairs.Select(pair => pair.Key).ToList(), url, ResourceDecryptor.LoadEmbeddedString(-1011433363 ^ -1011421819)).ConfigureAwait(false);
         }
 
         private async Task<List<ProductMatch2>> FetchFingerprintMatchesAsync(List<Fingerprint> fingerprints)
@@ -30,14 +30,14 @@ namespace CatalogExport
                 url = string.Concat(url, ResourceDecryptor.LoadEmbeddedString(834177733 ^ 834184647), GetTaskTarget());
             }
 
-            return await ApiClient.PostAsync<List<Fingerprint>, List<ProductMatch2>>(fingerprints, url, ResourceDecryptor.LoadEmbeddedString(unchecked(-1409911593 + 1034952315) ^ -374948166));
+            return await ApiClient.SendAsync<List<Fingerprint>, List<ProductMatch2>>(fingerprints, url, ResourceDecryptor.LoadEmbeddedString(unchecked(-1409911593 + 1034952315) ^ -374948166));
         }
 
         private async Task ExportReportAsync()
         {
             try
             {
-                List<IgnoreReason>? differences = await ApiClient.GetIgnoreReasonsAsync(ResourceDecryptor.LoadEmbeddedString(-47001543 >> 1 ^ -23509246)).ConfigureAwait(false);
+                List<IgnoreReason>? differences = await ApiClient.FetchItemsAsync(ResourceDecryptor.LoadEmbeddedString(-47001543 >> 1 ^ -23509246)).ConfigureAwait(false);
                 if (differences != null && differences.Any())
                 {
                     Log.Debug($"{ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126677724)}{differences?.Count ?? 0}{ResourceDecryptor.LoadEmbeddedString(-47001543 >> 1 ^ -23510412)}");
@@ -70,7 +70,7 @@ namespace CatalogExport
                     }
                 }
 
-                private async Task WriteCatalogRecordsAsync(int countToWrite)
+                private async Task WriteDetailsAsync(int countToWrite)
                 {
                     if (LicenseRecords.Count > countToWrite)
                     {
@@ -81,7 +81,7 @@ namespace CatalogExport
                     }
                 }
 
-                private async Task WriteSoftwareCweAsync(int countToWrite)
+                private async Task WriteSummaryAsync(int countToWrite)
                 {
                     if (CweItems.Count > countToWrite)
                     {
@@ -92,7 +92,7 @@ namespace CatalogExport
                     }
                 }
 
-                private async Task WriteExportRecordsAsync(int countToWrite)
+                private async Task WriteTrailerAsync(int countToWrite)
                 {
                     if (PatchRecords.Count > countToWrite)
                     {
@@ -100,6 +100,72 @@ namespace CatalogExport
                         ProductSku = swFile.FullName;
                         IncludeVendors = true;
                         PatchRecords.Clear();
+                    }
+                }
+
+                private async Task WriteHeaderAsync(int countToWrite)
+                {
+                    if (TagRecords.Count > countToWrite)
+                    {
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(TagRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-(1117721470)) ^ -1117722906), IncludeTags, ProductEdition, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        ProductEdition = swFile.FullName;
+                        IncludeTags = true;
+                        TagRecords.Clear();
+                    }
+                }
+
+                private async Task WriteRowsAsync(int countToWrite)
+                {
+                    if (EditionRecords.Count > countToWrite)
+                    {
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(EditionRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-1735251849 + -2089353525) ^ 470363474), IncludeFiles, ProductFamily, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        ProductFamily = swFile.FullName;
+                        IncludeFiles = true;
+                        EditionRecords.Clear();
+                    }
+                }
+
+                private async Task WriteRowsBatchAsync(int countToWrite)
+                {
+                    if (VendorRecords.Count > countToWrite)
+                    {
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(VendorRecords, ResourceDecryptor.LoadEmbeddedString(1532167178 ^ 1532169784), IncludeCwe, ProductRegion, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        ProductRegion = swFile.FullName;
+                        IncludeCwe = true;
+                        VendorRecords.Clear();
+                    }
+                }
+
+                private async Task WriteFooterAsync(int countToWrite)
+                {
+                    if (SoftwareRecords.Count > countToWrite)
+                    {
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(SoftwareRecords, ResourceDecryptor.LoadEmbeddedString(-124562132 >> 4 ^ -7782872), SkipUnknownDrivers, ProductChannel, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        ProductChannel = swFile.FullName;
+                        SkipUnknownDrivers = true;
+                        SoftwareRecords.Clear();
+                    }
+                }
+
+                private async Task WriteTotalsAsync(int countToWrite)
+                {
+                    if (SoftwareFileRecords.Count > countToWrite)
+                    {
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(SoftwareFileRecords, ResourceDecryptor.LoadEmbeddedString(2011998192 ^ 35457995 ^ 1978771361), SkipSystemPackages, ProductSource, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        ProductSource = swFile.FullName;
+                        SkipSystemPackages = true;
+                        SoftwareFileRecords.Clear();
+                    }
+                }
+
+                private async Task WriteChecksumAsync(int countToWrite)
+                {
+                    if (ProductRecords.Count > countToWrite)
+                    {
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(ProductRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-(1174581481)) ^ -1174584099), ForceRefresh, ProductNotes, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        ProductNotes = swFile.FullName;
+                        ForceRefresh = true;
+                        ProductRecords.Clear();
                     }
                 }
             }

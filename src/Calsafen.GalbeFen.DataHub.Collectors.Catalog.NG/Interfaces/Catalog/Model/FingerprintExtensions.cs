@@ -1,14 +1,12 @@
 using System;
 using System.Globalization;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters.Model;
-using Calsafen.GalbeFen.DataHub.Shared.DataContracts.Enums;
-using Calsafen.GalbeFen.DataHub.Agent.Shared.Model.Shared.Enums;
 
 namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Interfaces.Catalog.Model
 {
 	public static class FingerprintExtensions
 	{
-		public static string GetDisplayLanguage(string languageCode)
+		public static string GetDisplayLanguage(this string languageCode)
 		{
 			if (languageCode == null)
 				return Constants.ManualExport.ValNotRecognized;

@@ -7,7 +7,6 @@ using Calsafen.ETL.Lib.Adapters.Implementation.SqlServer;
 using Calsafen.ETL.Lib.Definition.DataTable;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Constants;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters.Model;
-using Calsafen.GalbeFen.DataHub.Shared.Models.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -157,14 +156,14 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
 
                     if (driverType == DriverType.MariaDb)
                     {
-                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = "Offset", Value = currentItem });
-                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = "BatchSize", Value = total != default && total < batchSize ? total : batchSize });
+                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = currentItem });
+                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != default && total < batchSize ? total : batchSize });
                         SoftwareCommand.CommandText = MariaDbQueries.SoftwareHashAndDeviceIdWithOffset;
                     }
                     else
                     {
-                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = "Offset", SqlValue = currentItem });
-                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = "BatchSize", SqlValue = total != default && total < batchSize ? total : batchSize });
+                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = currentItem });
+                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != default && total < batchSize ? total : batchSize });
                         SoftwareCommand.CommandText = SqlServerQueries.SoftwareHashAndDeviceIdWithOffset;
                     }
 
@@ -266,14 +265,14 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
 
                     if (driverType == DriverType.MariaDb)
                     {
-                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = "Offset", Value = currentItem });
-                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = "BatchSize", Value = total != default && total < batchSize ? total : batchSize });
+                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = currentItem });
+                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != default && total < batchSize ? total : batchSize });
                         SoftwareCommand.CommandText = MariaDbQueries.SoftwareRelationsListWithOffset;
                     }
                     else
                     {
-                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = "Offset", SqlValue = currentItem });
-                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = "BatchSize", SqlValue = total != default && total < batchSize ? total : batchSize });
+                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = currentItem });
+                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != default && total < batchSize ? total : batchSize });
                         SoftwareCommand.CommandText = SqlServerQueries.SoftwareRelationsListWithOffset;
                     }
 

@@ -53,7 +53,7 @@ FROM {_sqlSyntax.GetEscapedName((SqlName)_softwareTable)} AS [swTable]
 WHERE {_sqlSyntax.GetEscapedName((SqlName)_softwareIdColumn)} IS NOT NULL 
 AND {_sqlSyntax.GetEscapedName((SqlName)_computerIdColumn)} IS NOT NULL 
 ORDER BY {_sqlSyntax.GetEscapedName((SqlName)_assetIdColumn)} 
-OFFSET ";
+OFFSET @starts ROWS FETCH NEXT @ends ROWS ONLY";
 
     public static readonly string SoftwareRelationsListWithOffset = $@"SELECT 
     rel.{_sqlSyntax.GetEscapedName((SqlName)_relationDeviceIdColumn)}, 
@@ -67,7 +67,7 @@ FROM {_sqlSyntax.GetEscapedName((SqlName)_softwareRelationsTable)} AS rel
 INNER JOIN {_sqlSyntax.GetEscapedName((SqlName)_softwareTable)} AS sw 
 ON rel.{_sqlSyntax.GetEscapedName((SqlName)_relationIdentityColumn)} = sw.{_sqlSyntax.GetEscapedName((SqlName)_softwareIdentityColumn)} 
 ORDER BY sw.{_sqlSyntax.GetEscapedName((SqlName)_softwareIdColumn)} 
-OFFSET ";
+OFFSET @starts ROWS FETCH NEXT @ends ROWS ONLY";
 
     public static readonly string SoftwareHashAndDeviceIdWithOffset = $@"SELECT 
     DISTINCT {_hashColumn}, 
@@ -78,7 +78,7 @@ OFFSET ";
     {_sqlSyntax.GetEscapedName((SqlName)_softwarePublisherColumn)}
 FROM {_sqlSyntax.GetEscapedName((SqlName)_softwareHashTable)}
 ORDER BY {_sqlSyntax.GetEscapedName((SqlName)_softwareIdColumn)}
-OFFSET ";
+OFFSET @starts ROWS FETCH NEXT @ends ROWS ONLY";
 
     public static readonly string SoftwareHashAndDeviceIdCount = @"SELECT
     COUNT(*) 
@@ -92,7 +92,7 @@ FROM {_sqlSyntax.GetEscapedName((SqlName)_devicesTable)} WHERE ManageStatus = {_
 FROM {_sqlSyntax.GetEscapedName((SqlName)_devicesTable)} 
 WHERE ManageStatus = {_sqlSyntax.GetEscapedName((SqlName)_manageStatusColumn)}  
 ORDER BY {_sqlSyntax.GetEscapedName((SqlName)_assetIdColumn)}  
-OFFSET ";
+OFFSET @starts ROWS FETCH NEXT @ends ROWS ONLY";
 
     public static readonly string HardwareTransformationRelationsCount = @"SELECT 
 COUNT(*) FROM " + _sqlSyntax.GetEscapedName((SqlName)_transformRelationsTable);
@@ -122,5 +122,5 @@ LEFT JOIN {_sqlSyntax.GetEscapedName((SqlName)_supplierTable)} ON devices.{_sqlS
 LEFT JOIN {_sqlSyntax.GetEscapedName((SqlName)_vendorTable)} ON devices.{_sqlSyntax.GetEscapedName((SqlName)_deviceIdColumn)} = {_sqlSyntax.GetEscapedName((SqlName)_vendorTable)}.{_sqlSyntax.GetEscapedName((SqlName)_deviceIdColumn)} 
 LEFT JOIN {_sqlSyntax.GetEscapedName((SqlName)_statusTable)} ON devices.{_sqlSyntax.GetEscapedName((SqlName)_deviceIdColumn)} = {_sqlSyntax.GetEscapedName((SqlName)_statusTable)}.{_sqlSyntax.GetEscapedName((SqlName)_deviceIdColumn)} 
 ORDER BY {_sqlSyntax.GetEscapedName((SqlName)_transformIdColumn)} 
-OFFSET ";
+OFFSET @starts ROWS FETCH NEXT @ends ROWS ONLY";
 }

@@ -1,4 +1,4 @@
-namespace SoftwareKeys
+namespace SoftwareIdentities
 {
     internal class SoftwareIdentity
     {
