@@ -77,7 +77,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
 
                     if (!string.IsNullOrEmpty((string)row["publisher"]))
                     {
-                        item1.Property.Add(new Property("Publisher", NormalizeVersion((string)row["publisher"])));
+                        item1.Property.Add(new Property("Publisher", (string)row["publisher"]));
                     }
 
                     if (!string.IsNullOrEmpty((string)row["edition"]))
@@ -92,7 +92,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
 
                     if (!string.IsNullOrEmpty((string)row["language"]))
                     {
-                        item1.Property.Add(new Property("Language", (string)row["language"]));
+                        item1.Property.Add(new Property("LocaleID", (string)row["language"]));
                     }
 
                     if (!string.IsNullOrEmpty((string)row["swidtag"]))
