@@ -1,7 +1,6 @@
 // Stand-in for the DataHub Agent's shared library (Calsafen.GalbeFen.DataHub.Agent.Shared): the collector
 // contracts the agent loads a plug-in by, its configuration and task payloads, and the web request helpers.
 using System.Net;
-using System.Net.Http;
 using System.Reflection;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Status;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Interfaces;

@@ -40,32 +40,42 @@ internal partial class CatalogExporter
         };
     }
 
+    /// <summary>
+    /// One step of a state machine that awaits a single task and completes with its result.
+    /// </summary>
+    private static void AwaitResult<TStateMachine, TResult>(ref TStateMachine stateMachine, ref int state, ref AsyncTaskMethodBuilder<TResult> builder,
+        ref ConfiguredTaskAwaitable<TResult>.ConfiguredTaskAwaiter awaiter, Func<Task<TResult>> start) where TStateMachine : IAsyncStateMachine
+    {
+        try
+        {
+            if (state != 0)
+            {
+                awaiter = start().ConfigureAwait(false).GetAwaiter();
+                if (!awaiter.IsCompleted)
+                {
+                    state = 0;
+                    builder.AwaitUnsafeOnCompleted(ref awaiter, ref stateMachine);
+                    return;
+                }
+            }
+            state = -2;
+            builder.SetResult(awaiter.GetResult());
+        }
+        catch (Exception exception)
+        {
+            state = -2;
+            builder.SetException(exception);
+        }
+    }
+
     private partial struct ExportStateMachine
     {
         private ConfiguredTaskAwaitable<IList<string>>.ConfiguredTaskAwaiter filesAwaiter;
 
         void IAsyncStateMachine.MoveNext()
         {
-            try
-            {
-                if (state != 0)
-                {
-                    filesAwaiter = owner.PerformCatalogImportAndReturnFiles().ConfigureAwait(false).GetAwaiter();
-                    if (!filesAwaiter.IsCompleted)
-                    {
-                        state = 0;
-                        Builder.AwaitUnsafeOnCompleted(ref filesAwaiter, ref this);
-                        return;
-                    }
-                }
-                state = -2;
-                Builder.SetResult(filesAwaiter.GetResult());
-            }
-            catch (Exception exception)
-            {
-                state = -2;
-                Builder.SetException(exception);
-            }
+            var exporter = owner;
+            AwaitResult(ref this, ref state, ref Builder, ref filesAwaiter, () => exporter.PerformCatalogImportAndReturnFiles());
         }
 
         void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
@@ -83,26 +93,8 @@ internal partial class CatalogExporter
 
         void IAsyncStateMachine.MoveNext()
         {
-            try
-            {
-                if (State != 0)
-                {
-                    cvesAwaiter = Owner.FetchCvesAsync().ConfigureAwait(false).GetAwaiter();
-                    if (!cvesAwaiter.IsCompleted)
-                    {
-                        State = 0;
-                        Builder.AwaitUnsafeOnCompleted(ref cvesAwaiter, ref this);
-                        return;
-                    }
-                }
-                State = -2;
-                Builder.SetResult(cvesAwaiter.GetResult());
-            }
-            catch (Exception exception)
-            {
-                State = -2;
-                Builder.SetException(exception);
-            }
+            var exporter = Owner;
+            AwaitResult(ref this, ref State, ref Builder, ref cvesAwaiter, () => exporter.FetchCvesAsync());
         }
 
         void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
@@ -121,26 +113,9 @@ internal partial class CatalogExporter
 
         void IAsyncStateMachine.MoveNext()
         {
-            try
-            {
-                if (State != 0)
-                {
-                    matchesAwaiter = Owner.FetchFingerprintMatchesAsync(fingerprints).ConfigureAwait(false).GetAwaiter();
-                    if (!matchesAwaiter.IsCompleted)
-                    {
-                        State = 0;
-                        Builder.AwaitUnsafeOnCompleted(ref matchesAwaiter, ref this);
-                        return;
-                    }
-                }
-                State = -2;
-                Builder.SetResult(matchesAwaiter.GetResult());
-            }
-            catch (Exception exception)
-            {
-                State = -2;
-                Builder.SetException(exception);
-            }
+            var exporter = Owner;
+            var batch = fingerprints;
+            AwaitResult(ref this, ref State, ref Builder, ref matchesAwaiter, () => exporter.FetchFingerprintMatchesAsync(batch));
         }
 
         void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
