@@ -109,15 +109,12 @@ namespace Calsafen.ETL.Lib.Adapters
         private readonly DbDataReader reader;
         private readonly EtlDataTable table;
 
-        protected DbDataRowReaderEnumerator(DbDataReader reader, bool transformToEtlDataTypes)
+        protected DbDataRowReaderEnumerator(DbDataReader reader)
         {
             this.reader = reader;
             table = new EtlDataTable("Reader", StringComparison.OrdinalIgnoreCase);
             for (var i = 0; i < reader.FieldCount; i++)
-            {
-                var dbType = transformToEtlDataTypes ? MapType(reader.GetFieldType(i)) : (DbType?)null;
-                table.Columns.Add(new EtlDataColumn(reader.GetName(i), dbType.HasValue ? new EtlColumnDataType(dbType.Value) : null));
-            }
+                table.Columns.Add(new EtlDataColumn(reader.GetName(i)));
         }
 
         public IEnumerable<EtlDataColumn> Columns => table.Columns;
@@ -134,20 +131,6 @@ namespace Calsafen.ETL.Lib.Adapters
             CurrentRow = new EtlDataRow(table, values);
             return true;
         }
-
-        private static DbType MapType(Type type) => Type.GetTypeCode(type) switch
-        {
-            TypeCode.Boolean => DbType.Boolean,
-            TypeCode.Byte => DbType.Byte,
-            TypeCode.SByte => DbType.SByte,
-            TypeCode.Int16 => DbType.Int16,
-            TypeCode.Int32 => DbType.Int32,
-            TypeCode.Int64 => DbType.Int64,
-            TypeCode.Double => DbType.Double,
-            TypeCode.Decimal => DbType.Decimal,
-            TypeCode.DateTime => DbType.DateTime,
-            _ => type == typeof(Guid) ? DbType.Guid : DbType.String
-        };
     }
 }
 
@@ -156,7 +139,7 @@ namespace Calsafen.ETL.Lib.Adapters.Implementation.MariaDb
     public class MariaDbDataRowReaderEnumerator : Adapters.DbDataRowReaderEnumerator
     {
         public MariaDbDataRowReaderEnumerator(MySqlCommand softwareCommand, MySqlDataReader reader, bool transformToEtlDataTypes)
-            : base(reader, transformToEtlDataTypes)
+            : base(reader)
         {
         }
     }
@@ -167,7 +150,7 @@ namespace Calsafen.ETL.Lib.Adapters.Implementation.SqlServer
     public class SqlServerDataRowReaderEnumerator : Adapters.DbDataRowReaderEnumerator
     {
         public SqlServerDataRowReaderEnumerator(SqlCommand softwareCommand, SqlDataReader reader, bool transformToEtlDataTypes)
-            : base(reader, transformToEtlDataTypes)
+            : base(reader)
         {
         }
     }
