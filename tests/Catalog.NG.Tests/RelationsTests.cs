@@ -8,6 +8,7 @@ public class RelationsTests
     private const string Office = "11111111-1111-1111-1111-111111111111";
     private const string Firefox = "22222222-2222-2222-2222-222222222222";
     private const string Laptop = "33333333-3333-3333-3333-333333333333";
+    private const string NoDevice = "44444444-4444-4444-4444-444444444444";
 
     [Fact]
     public async Task Merge_writes_one_row_per_device_and_software_sharing_a_hash()
@@ -15,9 +16,10 @@ public class RelationsTests
         using var inventory = new Inventory($@"
 INSERT INTO tbl (id, gUID, deviceId, hash, name, evidence) VALUES
  ('{Office}', 'g-office', 'pc-1', 'h-office', 'Office', 'msi'),
- ('{Firefox}', 'g-firefox', 'pc-1', 'h-firefox', 'Firefox', 'msi');
+ ('{Firefox}', 'g-firefox', 'pc-1', 'h-firefox', 'Firefox', 'msi'),
+ ('{NoDevice}', 'g-nodevice', '', 'h-office', 'Office', 'msi');
 INSERT INTO relations (deviceId, softwareGUID, hash) VALUES
- ('pc-1', 'g-office', 'h-office'), ('pc-2', 'g-firefox', 'h-firefox');
+ ('pc-1', 'g-office', 'h-office'), ('pc-2', 'g-firefox', 'h-firefox'), ('', 'g-nodevice', 'h-office');
 INSERT INTO hashes (deviceId, hash, name) VALUES
  ('pc-1', 'h-office', 'a'), ('pc-1', 'h-office', 'b'), ('pc-2', 'h-office', 'a'), ('pc-3', 'h-firefox', 'a'), ('pc-4', 'h-unknown', 'a');");
 
@@ -36,12 +38,13 @@ INSERT INTO devices (categoryId, type, manufacturer, version, attributeValue, mo
  (1, 'laptop', 'Dell', 2, 'Latitude 5520', 'pc-1'),
  (1, 'laptop', 'Dell', 2, 'Latitude 7420', ''),
  (1, 'laptop', 'HP', 2, 'Latitude 5520', 'pc-2'),
- (1, 'laptop', 'Dell', 2, 'Precision', 'pc-3');");
+ (1, 'laptop', 'Dell', 2, 'Precision', 'pc-3'),
+ (1, 'laptop', 'Dell', 2, 'Latitude 9430', 'pc-4');");
 
-        var files = await inventory.RunAsync(inventory.Job(), new JObject { ["type"] = "MergeHardware" });
+        var files = await inventory.RunAsync(inventory.Job(), new JObject { ["type"] = "MergeHardware", ["max_batchsize"] = 1 });
 
-        var row = Assert.Single(files["DeviceHardwareRelationsRow"]);
-        Assert.Equal(("pc-1", Laptop), (row["ComputerId"], row["HardwareId"]));
+        var rows = files["DeviceHardwareRelationsRow"].Select(r => (r["ComputerId"], r["HardwareId"])).OrderBy(r => r);
+        Assert.Equal(new[] { ("pc-1", Laptop), ("pc-4", Laptop) }, rows);
     }
 
     [Fact]

@@ -71,11 +71,12 @@ INSERT INTO tbl (id, gUID, deviceId, hash, name, evidence, version, publisher, l
     {
         using var inventory = new Inventory(Rows);
 
-        var files = await inventory.RunAsync(inventory.Job(api.Url), new JObject { ["type"] = "Software", ["threshold"] = 0, ["fingerprintBatchSize"] = 2 });
+        var files = await inventory.RunAsync(inventory.Job(api.Url), new JObject { ["type"] = "Software", ["threshold"] = 0, ["fingerprintBatchSize"] = 1 });
 
         Assert.Equal(4, files["Software"].Count);
         Assert.Equal(5, files["SoftwareCatalogSoftwareMapping"].Count);
         Assert.Equal(3, files["SoftwareVulnerability"].Count);
+        Assert.All(files["SoftwareFunctionRelation"], r => Assert.Contains(files["Software"], s => s["SoftwareId"] == r["SoftwareId"]));
     }
 
     [Fact]

@@ -34,28 +34,6 @@ namespace CatalogExport
                         SoftwareId = softwareId,
                         Status = Enum.GetName(typeof(FingerprintMatchStatus), productMatch.Status)
                     };
-                foreach (var f in match.Version?.Functions ?? [])
-                {
-                    if (f.FunctionId != null && f.FunctionId.HasValue && !SeenIds.Contains(f.FunctionId.Value))
-                    {
-                        var function = new Function()
-                        {
-                            FunctionId = f.FunctionId,
-                            Title = f.Name,
-                            Description = f.Description
-                        };
-                        LicenseRecords.Add(function);
-                        SeenIds.Add(f.FunctionId.Value);
-                    }
-
-                    var functionSoftware = new FunctionSoftwareLink()
-                    {
-                        SoftwareId = softwareId,
-                        FunctionId = f.FunctionId,
-                        IsMain = matchVersion?.Product?.MainFunction?.FunctionId?.Equals(f.FunctionId) ?? false
-                    };
-                    PatchRecords.Add(functionSoftware);
-                }
                 Guid? manufacturerTableId = null;
                 if (match is not null)
                 {
@@ -136,6 +114,28 @@ namespace CatalogExport
                     }
 
                     SeenRecords.Add(softwareProductFamily);
+                }
+                foreach (var f in match.Version?.Functions ?? [])
+                {
+                    if (f.FunctionId != null && f.FunctionId.HasValue && !SeenIds.Contains(f.FunctionId.Value))
+                    {
+                        var function = new Function()
+                        {
+                            FunctionId = f.FunctionId,
+                            Title = f.Name,
+                            Description = f.Description
+                        };
+                        LicenseRecords.Add(function);
+                        SeenIds.Add(f.FunctionId.Value);
+                    }
+
+                    var functionSoftware = new FunctionSoftwareLink()
+                    {
+                        SoftwareId = softwareId,
+                        FunctionId = f.FunctionId,
+                        IsMain = matchVersion?.Product?.MainFunction?.FunctionId?.Equals(f.FunctionId) ?? false
+                    };
+                    PatchRecords.Add(functionSoftware);
                 }
 
                 Software ?software = new Software()
