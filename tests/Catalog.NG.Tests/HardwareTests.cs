@@ -50,6 +50,31 @@ INSERT INTO hardware (id, rawUuid, manufacturer, model, typeHint, ovaId) VALUES
     }
 
     [Fact]
+    public async Task A_product_match_takes_its_manufacturers_support_when_the_manufacturer_came_with_an_earlier_model()
+    {
+        using var inventory = new Inventory(Rows);
+
+        var files = await inventory.RunAsync(inventory.Job(api.Url), new JObject { ["type"] = "Hardware", ["FingerprintBatchSize"] = 1 });
+
+        Assert.Equal("Vendor", Assert.Single(files["Hardware"], h => h["Status"] == "Product")["Support"]);
+    }
+
+    [Fact]
+    public async Task A_match_skipped_for_a_fingerprint_already_taken_does_not_hold_back_its_other_fingerprints()
+    {
+        using var inventory = new Inventory(Rows);
+        using var answering = CatalogApiFixture.Answering("/IdentifyHardware", @"[
+ { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""b0000000-0000-4000-8000-000000000002"" } ] },
+ { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""b0000000-0000-4000-8000-000000000001"" }, { ""refKey"": ""b0000000-0000-4000-8000-000000000002"" } ] },
+ { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""b0000000-0000-4000-8000-000000000001"" } ] }]");
+
+        var files = await inventory.RunAsync(inventory.Job(answering.Url), new JObject { ["type"] = "Hardware" });
+
+        Assert.Equal(new[] { "b0000000-0000-4000-8000-000000000001", "b0000000-0000-4000-8000-000000000002" },
+            files["UnusedHardwareMapping"].Select(m => m["HardwareSummaryId"]).OrderBy(id => id));
+    }
+
+    [Fact]
     public async Task A_failing_api_batch_fails_the_task_unless_raiseException_is_set()
     {
         using var inventory = new Inventory(Rows);

@@ -59,12 +59,13 @@ internal partial class CatalogExporter
                                 duplicate = true;
                                 break;
                             }
-
-                            refKeys.Add(fingerprint.RefKey);
                         }
 
                         if (!duplicate)
+                        {
                             uniqueMatches.Add(match);
+                            refKeys.UnionWith(match.Fingerprints.Select(fingerprint => fingerprint.RefKey));
+                        }
                     }
 
                     foreach (var match in uniqueMatches)

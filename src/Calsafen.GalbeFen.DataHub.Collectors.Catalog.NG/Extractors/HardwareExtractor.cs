@@ -233,12 +233,12 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                                     duplicate = true;
                                     break;
                                 }
-                                processedRefKeys.Add(fp.RefKey);
                             }
 
                             if (!duplicate)
                             {
                                 deduplicated.Add(match);
+                                processedRefKeys.UnionWith(match.Fingerprints.Select(fp => fp.RefKey));
                             }
                         }
 
@@ -736,6 +736,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
         /// </summary>
         private void SetManufacturerData(ManufacturerMatch manufacturerMatch, HardwareRecord hardware)
         {
+            hardware.Support = manufacturerMatch.Support;
             if (!processedManufacturer.ContainsKey(manufacturerMatch.ManufacturerId.Value))
             {
                 var manufacturerRecord = new HardwareManufacturer
@@ -747,7 +748,6 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     LastModificationDate = manufacturerMatch.LastModificationDate
                 };
 
-                hardware.Support = manufacturerMatch.Support;
                 manufacturerRecords.Add(manufacturerRecord);
                 processedManufacturer.Add(manufacturerRecord.CatalogManufacturerId, manufacturerRecord.ManufacturerId);
                 hardware.ManufacturerId = manufacturerRecord.ManufacturerId;
