@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
+using Newtonsoft.Json.Linq;
 
 namespace Catalog.NG.Tests;
 
@@ -44,6 +45,11 @@ public sealed class CatalogApiFixture : IDisposable
 
     /// <summary>An API that answers POST <paramref name="path"/> with <paramref name="answer"/> and every other call with an empty list.</summary>
     public static CatalogApiFixture Answering(string path, string answer) => new(path, answer);
+
+    /// <summary>Three Unknown groups with the fingerprints [second], [first, second] and [first], in that order.</summary>
+    public static string OverlappingGroups(string first, string second) =>
+        new JArray(new[] { new[] { second }, new[] { first, second }, new[] { first } }.Select(keys =>
+            new JObject { ["status"] = "Unknown", ["fingerprints"] = new JArray(keys.Select(key => new JObject { ["refKey"] = key })) })).ToString();
 
     public void Dispose() => app.StopAsync().GetAwaiter().GetResult();
 }

@@ -63,10 +63,7 @@ INSERT INTO hardware (id, rawUuid, manufacturer, model, typeHint, ovaId) VALUES
     public async Task A_match_skipped_for_a_fingerprint_already_taken_does_not_hold_back_its_other_fingerprints()
     {
         using var inventory = new Inventory(Rows);
-        using var answering = CatalogApiFixture.Answering("/IdentifyHardware", @"[
- { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""b0000000-0000-4000-8000-000000000002"" } ] },
- { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""b0000000-0000-4000-8000-000000000001"" }, { ""refKey"": ""b0000000-0000-4000-8000-000000000002"" } ] },
- { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""b0000000-0000-4000-8000-000000000001"" } ] }]");
+        using var answering = CatalogApiFixture.Answering("/IdentifyHardware", CatalogApiFixture.OverlappingGroups("b0000000-0000-4000-8000-000000000001", "b0000000-0000-4000-8000-000000000002"));
 
         var files = await inventory.RunAsync(inventory.Job(answering.Url), new JObject { ["type"] = "Hardware" });
 

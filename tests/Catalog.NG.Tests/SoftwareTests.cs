@@ -83,10 +83,7 @@ INSERT INTO tbl (id, gUID, deviceId, hash, name, evidence, version, publisher, l
     public async Task A_match_skipped_for_a_fingerprint_already_taken_does_not_hold_back_its_other_fingerprints()
     {
         using var inventory = new Inventory(Rows);
-        using var answering = CatalogApiFixture.Answering("/IdentifySoftware", @"[
- { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""a0000000-0000-4000-8000-000000000002"" } ] },
- { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""a0000000-0000-4000-8000-000000000001"" }, { ""refKey"": ""a0000000-0000-4000-8000-000000000002"" } ] },
- { ""status"": ""Unknown"", ""fingerprints"": [ { ""refKey"": ""a0000000-0000-4000-8000-000000000001"" } ] }]");
+        using var answering = CatalogApiFixture.Answering("/IdentifySoftware", CatalogApiFixture.OverlappingGroups("a0000000-0000-4000-8000-000000000001", "a0000000-0000-4000-8000-000000000002"));
 
         var files = await inventory.RunAsync(inventory.Job(answering.Url), new JObject { ["type"] = "Software" });
 
