@@ -219,7 +219,7 @@ namespace CatalogExport
 			return SoftwareExporter.PrepareDataForExportAsync(GetServerUrl(), GetDriverType(), GetBatchLimit(), GetBatchSize(), CancelToken);
 		}
 
-		private IEnumerable<UnspscEntry> CollectUnspscEntries(Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.Software software, ProductMatch2 matchResult, bool skipSoftwareLink)
+		private IEnumerable<UnspscEntry> CollectUnspscEntries(Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.Software software, FingerprintMatch matchResult, bool skipSoftwareLink)
 		{
 			List<UnspscEntry> list = new List<UnspscEntry>();
 			var bestMatch = matchResult.Matches?.MaxBy(versionMatch => versionMatch.Confidence);

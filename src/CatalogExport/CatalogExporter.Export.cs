@@ -44,7 +44,7 @@ internal partial class CatalogExporter
                     Log.Debug($"Matched {matches.Count} products from {collector.Fingerprints.Count} fingerprints.");
 
                     // Skip products sharing a fingerprint with a product already taken
-                    var uniqueMatches = new List<ProductMatch2>();
+                    var uniqueMatches = new List<FingerprintMatch>();
                     var refKeys = new HashSet<string>();
 
                     foreach (var match in matches)

@@ -39,15 +39,15 @@ namespace CatalogExport
         }
 
         [System.Runtime.CompilerServices.AsyncStateMachine(typeof(CatalogExporter.FetchFingerprintMatchesStateMachine))]
-        private System.Threading.Tasks.Task<System.Collections.Generic.List<SoftwareEntities.ProductMatch2>> MapFingerprintsAsync(System.Collections.Generic.List<FingerprintModels.Fingerprint> fingerprints)
+        private System.Threading.Tasks.Task<System.Collections.Generic.List<SoftwareEntities.FingerprintMatch>> MapFingerprintsAsync(System.Collections.Generic.List<FingerprintModels.Fingerprint> fingerprints)
         {
             CatalogExporter.FetchFingerprintMatchesStateMachine stateMachine = default;
-            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<System.Collections.Generic.List<SoftwareEntities.ProductMatch2>>.Create();
+            stateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<System.Collections.Generic.List<SoftwareEntities.FingerprintMatch>>.Create();
             stateMachine.Owner = this;
             stateMachine.fingerprints = fingerprints;
             stateMachine.State = -1;
             stateMachine.Builder.Start(ref stateMachine);
-            System.Threading.Tasks.Task<System.Collections.Generic.List<SoftwareEntities.ProductMatch2>> task = stateMachine.Builder.Task;
+            System.Threading.Tasks.Task<System.Collections.Generic.List<SoftwareEntities.FingerprintMatch>> task = stateMachine.Builder.Task;
             return task;
         }
 
@@ -431,8 +431,8 @@ namespace CatalogExport
             private System.Runtime.CompilerServices.ConfiguredTaskAwaitable.ConfiguredTaskAwaiter softwareAwaiter;
             private object pendingState;
             private int pendingIndex;
-            private System.Runtime.CompilerServices.ConfiguredTaskAwaitable<System.Collections.Generic.List<SoftwareEntities.ProductMatch2>>.ConfiguredTaskAwaiter fingerprintAwaiter;
-            private System.Collections.Generic.List<SoftwareEntities.ProductMatch2>.Enumerator fingerprintEnum;
+            private System.Runtime.CompilerServices.ConfiguredTaskAwaitable<System.Collections.Generic.List<SoftwareEntities.FingerprintMatch>>.ConfiguredTaskAwaiter fingerprintAwaiter;
+            private System.Collections.Generic.List<SoftwareEntities.FingerprintMatch>.Enumerator fingerprintEnum;
             private string responseText;
             private System.Collections.Generic.IList<Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models.Catalog.Software.CveEntity> vulnerabilityList;
             private System.Runtime.CompilerServices.ConfiguredTaskAwaitable<System.Collections.Generic.IList<Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models.Catalog.Software.CveEntity>>.ConfiguredTaskAwaiter vulnerabilityAwaiter;

@@ -17,7 +17,7 @@ namespace CatalogExport
 {
     internal partial class CatalogExporter
     {
-        private Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.Software ResolveSoftware(SoftwareEntities.ProductMatch2 productMatch, ref Guid softwareId)
+        private Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.Software ResolveSoftware(SoftwareEntities.FingerprintMatch productMatch, ref Guid softwareId)
         {
             var file = productMatch.Fingerprints?.FirstOrDefault();
             if (file == null)

@@ -106,10 +106,10 @@ internal partial class CatalogExporter
     private struct FetchFingerprintMatchesStateMachine : IAsyncStateMachine
     {
         public int State;
-        public AsyncTaskMethodBuilder<List<ProductMatch2>> Builder;
+        public AsyncTaskMethodBuilder<List<FingerprintMatch>> Builder;
         public CatalogExporter Owner;
         public List<Fingerprint> fingerprints;
-        private ConfiguredTaskAwaitable<List<ProductMatch2>>.ConfiguredTaskAwaiter matchesAwaiter;
+        private ConfiguredTaskAwaitable<List<FingerprintMatch>>.ConfiguredTaskAwaiter matchesAwaiter;
 
         void IAsyncStateMachine.MoveNext()
         {

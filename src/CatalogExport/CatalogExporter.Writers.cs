@@ -18,7 +18,7 @@ namespace CatalogExport
             return await ApiClient.SendAsync<IList<string>, IList<CveEntity>>(NameIdPairs.Select(pair => pair.Key).ToList(), url, ResourceDecryptor.LoadEmbeddedString(-1011433363 ^ -1011421819)).ConfigureAwait(false);
         }
 
-        private async Task<List<ProductMatch2>> FetchFingerprintMatchesAsync(List<Fingerprint> fingerprints)
+        private async Task<List<FingerprintMatch>> FetchFingerprintMatchesAsync(List<Fingerprint> fingerprints)
         {
             string url = string.Concat(GetTenantId().TrimEnd('/'), ResourceDecryptor.LoadEmbeddedString(-959551361 ^ -959560309));
             url += $"{ResourceDecryptor.LoadEmbeddedString(unchecked(1070685514 + 1012456119) ^ 2083132969)}{!GetIncludeDetails()}";
@@ -30,7 +30,7 @@ namespace CatalogExport
                 url = string.Concat(url, ResourceDecryptor.LoadEmbeddedString(834177733 ^ 834184647), GetTaskTarget());
             }
 
-            return await ApiClient.SendAsync<List<Fingerprint>, List<ProductMatch2>>(fingerprints, url, ResourceDecryptor.LoadEmbeddedString(unchecked(-1409911593 + 1034952315) ^ -374948166));
+            return await ApiClient.SendAsync<List<Fingerprint>, List<FingerprintMatch>>(fingerprints, url, ResourceDecryptor.LoadEmbeddedString(unchecked(-1409911593 + 1034952315) ^ -374948166));
         }
 
         private async Task ExportReportAsync()

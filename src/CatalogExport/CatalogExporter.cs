@@ -12,7 +12,7 @@ using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Status;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Interfaces;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors;
 using EmbeddedResources.Decoding;
-using ldBoRbm22JxUBSmLX19;
+using WebApiClient;
 using SoftwareIdentities;
 using SoftwareUnspscLinks;
 using SoftwareVulnerabilityLinks;

@@ -6,7 +6,7 @@ using HardwarePropertyValues;
 using HardwareSummaries;
 using HardwareUnspscLinks;
 using IgnoreReasons;
-using ldBoRbm22JxUBSmLX19;
+using WebApiClient;
 using Newtonsoft.Json.Linq;
 using HardwareManufacturer = Manufacturers.Manufacturer;
 using Calsafen.ETL.Lib.Definition.DataTable;

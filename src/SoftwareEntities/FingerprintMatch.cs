@@ -6,7 +6,7 @@ using VersionMatching;
 namespace SoftwareEntities
 {
     [DataContract]
-    internal class ProductMatch2 : FingerprintMatching.IFingerprintMatch
+    internal class FingerprintMatch : FingerprintMatching.IFingerprintMatch
     {
         [DataMember(Name = "vulnerabilities")]
         public Dictionary<Guid, List<string>> Vulnerabilities { get; set; }

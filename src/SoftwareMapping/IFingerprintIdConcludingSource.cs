@@ -1,5 +1,5 @@
 using FingerprintModels;
-namespace Gl7hv3pVgYYu2enTblI
+namespace SoftwareMapping
 {
     internal interface IFingerprintIdConcludingSource
     {

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace SoftwareMapping
 {
-	class SoftwareRecordMapper:Gl7hv3pVgYYu2enTblI.IFingerprintIdConcludingSource
+	class SoftwareRecordMapper : IFingerprintIdConcludingSource
 	{
 		private readonly Software software;
 

@@ -1,4 +1,4 @@
-namespace ldBoRbm22JxUBSmLX19
+namespace WebApiClient
 {
     using Calsafen.GalbeFen.DataHub.Agent.Shared;
     using Calsafen.GalbeFen.DataHub.Agent.Shared.Interfaces;
