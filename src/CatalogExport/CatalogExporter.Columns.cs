@@ -216,7 +216,7 @@ namespace CatalogExport
 		private IAsyncEnumerable<IEnumerable<Software>> PrepareSoftwareExport()
 		{
 			Log.Debug(ResourceDecryptor.LoadEmbeddedString(2145790642 ^ 2145789796));
-			return SoftwareExporter.PrepareDataForExportAsync(GetServerUrl(), GetDriverType(), GetBatchLimit(), GetBatchSize(), CancelToken);
+			return SoftwareExporter.PrepareDataForExportAsync(GetConnectionString(), GetDriverType(), GetBatchLimit(), GetBatchSize(), CancelToken);
 		}
 
 		private IEnumerable<UnspscEntry> CollectUnspscEntries(Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.Software software, FingerprintMatch matchResult, bool skipSoftwareLink)
@@ -243,7 +243,7 @@ namespace CatalogExport
 					}
 					if (!skipSoftwareLink)
 					{
-						SoftwareFileRecords.Add(new SoftwareUnspscLink
+						SoftwareUnspscRecords.Add(new SoftwareUnspscLink
 						{
 							SoftwareId = software.SoftwareId,
 							UnspscKey = productMatch.UnspscClass.Key
@@ -266,7 +266,7 @@ namespace CatalogExport
 					}
 					if (!skipSoftwareLink)
 					{
-						SoftwareFileRecords.Add(new SoftwareUnspscLink
+						SoftwareUnspscRecords.Add(new SoftwareUnspscLink
 						{
 							SoftwareId = software.SoftwareId,
 							UnspscKey = productMatch.UnspscCommodity.Key

@@ -76,15 +76,15 @@ internal partial class CatalogExporter
                         var software = ResolveSoftware(match, ref softwareId);
                         var isMissing = software == null;
 
-                        ProductRecords.AddRange(EnumerateVulnerabilityRecords(match.Fingerprints, softwareId, match.IgnoreReason));
-                        SoftwareRecords.AddRange(CollectUnspscEntries(software, match, isMissing));
+                        SummaryRecords.AddRange(EnumerateSummaryRecords(match.Fingerprints, softwareId, match.IgnoreReason));
+                        UnspscRecords.AddRange(CollectUnspscEntries(software, match, isMissing));
 
                         if (isMissing)
                             continue;
 
                         SoftwareItems.Add(software);
 
-                        if (GetUseCache())
+                        if (GetCollectVulnerabilities())
                         {
                             var displayName = software.Name;
                             if (!string.IsNullOrEmpty(software.Version))
@@ -96,10 +96,10 @@ internal partial class CatalogExporter
                                 {
                                     foreach (var name in names)
                                     {
-                                        if (!SkippedNames.Contains(name))
+                                        if (!SeenCveIds.Contains(name))
                                         {
                                             NameIdPairs.Add(new KeyValuePair<string, Guid>(name, softwareId));
-                                            SkippedNames.Add(name);
+                                            SeenCveIds.Add(name);
                                         }
                                     }
                                 }
@@ -113,27 +113,27 @@ internal partial class CatalogExporter
                                 {
                                     CweItems.AddRange(ExtractDistinctCwes(cves));
                                     VulnerabilityItems.AddRange(await ConvertCveEntitiesAsync(cves).ConfigureAwait(false));
-                                    AliasRecords.AddRange(await FetchPendingSoftwareAsync().ConfigureAwait(false));
+                                    VulnerabilityLinkRecords.AddRange(await CreateVulnerabilityLinksAsync().ConfigureAwait(false));
                                     Log.Debug($"Done matching CVE for {cves.Count} CVEs for ... {displayName}");
                                 }
 
                                 NameIdPairs.Clear();
                             }
 
-                            await WriteSummaryAsync(PageSize).ConfigureAwait(false);
-                            await WriteLogAsync(PageSize).ConfigureAwait(false);
-                            await WriteBatchAsync(PageSize).ConfigureAwait(false);
+                            await WriteCwesAsync(PageSize).ConfigureAwait(false);
+                            await WriteVulnerabilitiesAsync(PageSize).ConfigureAwait(false);
+                            await WriteVulnerabilityLinksAsync(PageSize).ConfigureAwait(false);
                         }
 
-                        await WriteItemsAsync(PageSize).ConfigureAwait(false);
-                        await WriteDetailsAsync(PageSize).ConfigureAwait(false);
-                        await WriteTrailerAsync(PageSize).ConfigureAwait(false);
-                        await WriteHeaderAsync(PageSize).ConfigureAwait(false);
-                        await WriteRowsAsync(PageSize).ConfigureAwait(false);
-                        await WriteRowsBatchAsync(PageSize).ConfigureAwait(false);
-                        await WriteFooterAsync(PageSize).ConfigureAwait(false);
-                        await WriteTotalsAsync(PageSize).ConfigureAwait(false);
-                        await WriteChecksumAsync(PageSize).ConfigureAwait(false);
+                        await WriteSoftwareAsync(PageSize).ConfigureAwait(false);
+                        await WriteFunctionsAsync(PageSize).ConfigureAwait(false);
+                        await WriteFunctionLinksAsync(PageSize).ConfigureAwait(false);
+                        await WriteManufacturersAsync(PageSize).ConfigureAwait(false);
+                        await WriteLicensesAsync(PageSize).ConfigureAwait(false);
+                        await WriteLicenseLinksAsync(PageSize).ConfigureAwait(false);
+                        await WriteUnspscAsync(PageSize).ConfigureAwait(false);
+                        await WriteUnspscLinksAsync(PageSize).ConfigureAwait(false);
+                        await WriteSummariesAsync(PageSize).ConfigureAwait(false);
                     }
                 }
                 catch (WebException wex)
@@ -173,7 +173,7 @@ internal partial class CatalogExporter
                     Log.Debug(wex.StackTrace);
                     Log.Debug("---------------------------------------------------------");
 
-                    if (GetIsDryRun())
+                    if (GetShouldRaiseException())
                     {
                         Log.Warn($"Retrying file download in {GetBatchLimit()} seconds...");
                     }
@@ -186,7 +186,7 @@ internal partial class CatalogExporter
 
             CancelToken.ThrowIfCancellationRequested();
 
-            await StatusReporter.ReportProgressAsync(WarningThreshold).ConfigureAwait(false);
+            await StatusReporter.ReportProgressAsync(ProgressLimit).ConfigureAwait(false);
 
             if (NameIdPairs.Count > 0)
             {
@@ -196,7 +196,7 @@ internal partial class CatalogExporter
                 {
                     CweItems.AddRange(ExtractDistinctCwes(cves));
                     VulnerabilityItems.AddRange(await ConvertCveEntitiesAsync(cves).ConfigureAwait(false));
-                    AliasRecords.AddRange(await FetchPendingSoftwareAsync().ConfigureAwait(false));
+                    VulnerabilityLinkRecords.AddRange(await CreateVulnerabilityLinksAsync().ConfigureAwait(false));
                 }
 
                 NameIdPairs.Clear();
@@ -206,33 +206,33 @@ internal partial class CatalogExporter
 
             await RunAsync().ConfigureAwait(false);
 
-            await WriteItemsAsync(0).ConfigureAwait(false);
-            await WriteLogAsync(0).ConfigureAwait(false);
-            await WriteSummaryAsync(0).ConfigureAwait(false);
-            await WriteDetailsAsync(0).ConfigureAwait(false);
-            await WriteTrailerAsync(0).ConfigureAwait(false);
-            await WriteBatchAsync(0).ConfigureAwait(false);
-            await WriteRowsAsync(0).ConfigureAwait(false);
-            await WriteRowsBatchAsync(0).ConfigureAwait(false);
-            await WriteHeaderAsync(0).ConfigureAwait(false);
-            await WriteFooterAsync(0).ConfigureAwait(false);
-            await WriteTotalsAsync(0).ConfigureAwait(false);
-            await WriteChecksumAsync(0).ConfigureAwait(false);
+            await WriteSoftwareAsync(0).ConfigureAwait(false);
+            await WriteVulnerabilitiesAsync(0).ConfigureAwait(false);
+            await WriteCwesAsync(0).ConfigureAwait(false);
+            await WriteFunctionsAsync(0).ConfigureAwait(false);
+            await WriteFunctionLinksAsync(0).ConfigureAwait(false);
+            await WriteVulnerabilityLinksAsync(0).ConfigureAwait(false);
+            await WriteLicensesAsync(0).ConfigureAwait(false);
+            await WriteLicenseLinksAsync(0).ConfigureAwait(false);
+            await WriteManufacturersAsync(0).ConfigureAwait(false);
+            await WriteUnspscAsync(0).ConfigureAwait(false);
+            await WriteUnspscLinksAsync(0).ConfigureAwait(false);
+            await WriteSummariesAsync(0).ConfigureAwait(false);
 
-            foreach (var value in GetConfiguredValues())
+            foreach (var value in GetFilePaths())
             {
                 if (value != null)
-                    GetWarningMessages().Add(value);
+                    GetWrittenFiles().Add(value);
             }
 
             Log.Debug($"Export finished with {SeenRecords.Count} seen records.");
-            Log.Debug($"Export finished with {SkippedNames.Count} vulnerability names.");
+            Log.Debug($"Export finished with {SeenCveIds.Count} vulnerability names.");
             Log.Debug($"Export finished with {ProcessedNames.Count} processed names.");
             Log.Debug($"Export finished with {SeenIds.Count} seen identifiers.");
-            Log.Debug($"Export finished with {ReverseIdMap.Count} reverse identifier entries.");
-            Log.Debug($"Export finished with {IdMap.Count} identifier entries.");
+            Log.Debug($"Export finished with {ManufacturerIdMap.Count} reverse identifier entries.");
+            Log.Debug($"Export finished with {LicenseIdMap.Count} identifier entries.");
 
-            return GetWarningMessages();
+            return GetWrittenFiles();
         }
         catch (Exception)
         {
@@ -240,9 +240,9 @@ internal partial class CatalogExporter
             try
             {
                 var files = new List<string>();
-                files.AddRange(GetWarningMessages());
+                files.AddRange(GetWrittenFiles());
 
-                foreach (var value in GetConfiguredValues())
+                foreach (var value in GetFilePaths())
                 {
                     if (value != null)
                         files.Add(value);

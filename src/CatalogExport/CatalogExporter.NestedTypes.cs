@@ -148,7 +148,7 @@ namespace CatalogExport
                 {
                     progress /= 2f;
                 }
-                Owner.SetProgress(Owner.GetProgress() > progress ? Owner.GetProgress() : progress < 5f ? 5f : progress > Owner.WarningThreshold ? Owner.WarningThreshold : progress);
+                Owner.SetProgress(Owner.GetProgress() > progress ? Owner.GetProgress() : progress < 5f ? 5f : progress > Owner.ProgressLimit ? Owner.ProgressLimit : progress);
             }
         }
 

@@ -17,39 +17,39 @@ namespace CatalogExport
 {
     internal partial class CatalogExporter
     {
-        private Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.Software ResolveSoftware(SoftwareEntities.FingerprintMatch productMatch, ref Guid softwareId)
+        private Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.Software ResolveSoftware(SoftwareEntities.FingerprintMatch fingerprintMatch, ref Guid softwareId)
         {
-            var file = productMatch.Fingerprints?.FirstOrDefault();
-            if (file == null)
+            var fingerprint = fingerprintMatch.Fingerprints?.FirstOrDefault();
+            if (fingerprint == null)
                 throw new InvalidOperationException(ResourceDecryptor.LoadEmbeddedString(966853037 ^ 966855021));
 
-            var match = productMatch.Matches?.MaxBy(x => x.Confidence);
+            var match = fingerprintMatch.Matches?.MaxBy(x => x.Confidence);
             var matchVersion = match?.Version;
 
             try
             {
-                if (productMatch.Status == FingerprintMatchStatus.Ignore || match is null)
+                if (fingerprintMatch.Status == FingerprintMatchStatus.Ignore || match is null)
                     return new Software()
                     {
                         SoftwareId = softwareId,
-                        Status = Enum.GetName(typeof(FingerprintMatchStatus), productMatch.Status)
+                        Status = Enum.GetName(typeof(FingerprintMatchStatus), fingerprintMatch.Status)
                     };
                 Guid? manufacturerTableId = null;
                 if (match is not null)
                 {
-                    var softwareProductFamily = new SoftwareIdentity(matchVersion?.VersionId, match?.Version?.Product?.Name, match?.Version?.Product?.Manufacturer?.Name, matchVersion?.ProductVersion, Enum.GetName(typeof(FingerprintMatchStatus), productMatch?.Status), matchVersion?.DisplayLanguage, matchVersion?.Platform, softwareId);
-                    if (softwareProductFamily == null)
+                    var identity = new SoftwareIdentity(matchVersion?.VersionId, match?.Version?.Product?.Name, match?.Version?.Product?.Manufacturer?.Name, matchVersion?.ProductVersion, Enum.GetName(typeof(FingerprintMatchStatus), fingerprintMatch?.Status), matchVersion?.DisplayLanguage, matchVersion?.Platform, softwareId);
+                    if (identity == null)
                     {
                         Log.Error(ResourceDecryptor.LoadEmbeddedString(unchecked(-1409911593 + 1034952315) ^ -374957138));
                     }
-                    if (SeenRecords.Contains(softwareProductFamily))
+                    if (SeenRecords.Contains(identity))
                     {
-                        if (softwareProductFamily == null)
+                        if (identity == null)
                         {
                             Log.Error(ResourceDecryptor.LoadEmbeddedString(2011998192 ^ 35457995 ^ 1978770701));
                         }
-                        var dbModel = SeenRecords.FirstOrDefault(a => a.Equals(softwareProductFamily));
-                        softwareId = dbModel.SoftwareId;
+                        var seenIdentity = SeenRecords.FirstOrDefault(a => a.Equals(identity));
+                        softwareId = seenIdentity.SoftwareId;
                         return null;
                     }
 
@@ -75,21 +75,21 @@ namespace CatalogExport
 
                     if (hasLicense)
                     {
-                        if (!IdMap.ContainsKey(license.CatalogLicenseId))
+                        if (!LicenseIdMap.ContainsKey(license.CatalogLicenseId))
                         {
-                            EditionRecords.Add(license);
-                            IdMap.Add(license.CatalogLicenseId, license.LicenseId);
+                            LicenseRecords.Add(license);
+                            LicenseIdMap.Add(license.CatalogLicenseId, license.LicenseId);
                         }
                         else
                         {
-                            license.LicenseId = IdMap[license.CatalogLicenseId];
+                            license.LicenseId = LicenseIdMap[license.CatalogLicenseId];
                         }
                         var softwareLicense = new LicenseSoftwareLink()
                         {
                             LicenseId = license.LicenseId,
                             SoftwareId = softwareId
                         };
-                        VendorRecords.Add(softwareLicense);
+                        LicenseLinkRecords.Add(softwareLicense);
                     }
 
                     if (match?.Version?.Product?.Manufacturer?.ManufacturerId.HasValue == true)
@@ -102,18 +102,18 @@ namespace CatalogExport
                             ManufacturerId = Guid.NewGuid(),
                             LastModificationDate = match.Version.Product.Manufacturer.LastModificationDate
                         };
-                        if (!ReverseIdMap.ContainsKey(manufacturer.CatalogManufacturerId))
+                        if (!ManufacturerIdMap.ContainsKey(manufacturer.CatalogManufacturerId))
                         {
-                            TagRecords.Add(manufacturer);
-                            ReverseIdMap.Add(manufacturer.CatalogManufacturerId, manufacturer.ManufacturerId);
+                            ManufacturerRecords.Add(manufacturer);
+                            ManufacturerIdMap.Add(manufacturer.CatalogManufacturerId, manufacturer.ManufacturerId);
 
                             manufacturerTableId = manufacturer.ManufacturerId;
                         }
                         else
-                            manufacturerTableId = ReverseIdMap[manufacturer.CatalogManufacturerId];
+                            manufacturerTableId = ManufacturerIdMap[manufacturer.CatalogManufacturerId];
                     }
 
-                    SeenRecords.Add(softwareProductFamily);
+                    SeenRecords.Add(identity);
                 }
                 foreach (var f in match.Version?.Functions ?? [])
                 {
@@ -125,7 +125,7 @@ namespace CatalogExport
                             Title = f.Name,
                             Description = f.Description
                         };
-                        LicenseRecords.Add(function);
+                        FunctionRecords.Add(function);
                         SeenIds.Add(f.FunctionId.Value);
                     }
 
@@ -135,13 +135,13 @@ namespace CatalogExport
                         FunctionId = f.FunctionId,
                         IsMain = matchVersion?.Product?.MainFunction?.FunctionId?.Equals(f.FunctionId) ?? false
                     };
-                    PatchRecords.Add(functionSoftware);
+                    FunctionLinkRecords.Add(functionSoftware);
                 }
 
                 Software ?software = new Software()
                 {
                     SoftwareId = softwareId,
-                    Status = Enum.GetName(typeof(FingerprintMatchStatus), productMatch.Status),
+                    Status = Enum.GetName(typeof(FingerprintMatchStatus), fingerprintMatch.Status),
                     Edition = matchVersion?.Product?.Edition,
                     ExtendedSupportDateStatus = matchVersion?.GetExtendedSupportStatusName(),
                     ExtendedSupportDateClaim = matchVersion?.ExtendedSupportDateDetails?.GetClaimTypeName(),
@@ -192,26 +192,26 @@ namespace CatalogExport
 
         private async Task RunAsync()
         {
-            await ExportReportAsync().ConfigureAwait(false);
+            await ExportIgnoreReasonsAsync().ConfigureAwait(false);
         }
-        private async Task WriteLogAsync(int countToWrite = 0)
+        private async Task WriteVulnerabilitiesAsync(int countToWrite = 0)
         {
             if (VulnerabilityItems.Count > countToWrite)
             {
-                System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(VulnerabilityItems, ResourceDecryptor.LoadEmbeddedString(987776648 >> 5 ^ 30869710), IsVerbose, ProductName, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                ProductName = swFile.FullName;
-                IsVerbose = true;
+                System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(VulnerabilityItems, ResourceDecryptor.LoadEmbeddedString(987776648 >> 5 ^ 30869710), VulnerabilitiesWritten, VulnerabilityFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                VulnerabilityFilePath = swFile.FullName;
+                VulnerabilitiesWritten = true;
                 VulnerabilityItems.Clear();
             }
         }
-        private async Task WriteBatchAsync(int countToWrite = 0)
+        private async Task WriteVulnerabilityLinksAsync(int countToWrite = 0)
         {
-            if (AliasRecords.Count > countToWrite)
+            if (VulnerabilityLinkRecords.Count > countToWrite)
             {
-                System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(AliasRecords, ResourceDecryptor.LoadEmbeddedString(417103275 ^ 417101591), IncludePatches, ProductPublisher, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                ProductPublisher = swFile.FullName;
-                IncludePatches = true;
-                AliasRecords.Clear();
+                System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(VulnerabilityLinkRecords, ResourceDecryptor.LoadEmbeddedString(417103275 ^ 417101591), VulnerabilityLinksWritten, VulnerabilityLinkFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                VulnerabilityLinkFilePath = swFile.FullName;
+                VulnerabilityLinksWritten = true;
+                VulnerabilityLinkRecords.Clear();
             }
         }
     }

@@ -20,7 +20,7 @@ internal partial class CatalogExporter
         return stateMachine.builder.Task;
     }
 
-    private Task<IEnumerable<SoftwareVulnerabilityLink>> FetchPendingSoftwareAsync()
+    private Task<IEnumerable<SoftwareVulnerabilityLink>> CreateVulnerabilityLinksAsync()
     {
         CveSoftwareLinkBuilder stateMachine = default;
         stateMachine.builder = AsyncTaskMethodBuilder<IEnumerable<SoftwareVulnerabilityLink>>.Create();
@@ -30,7 +30,7 @@ internal partial class CatalogExporter
         return stateMachine.builder.Task;
     }
 
-    private IEnumerable<SoftwareSummary> EnumerateVulnerabilityRecords(IEnumerable<Fingerprint> fingerprints, Guid softwareId, byte? ignoreReason)
+    private IEnumerable<SoftwareSummary> EnumerateSummaryRecords(IEnumerable<Fingerprint> fingerprints, Guid softwareId, byte? ignoreReason)
     {
         return new FingerprintLinkEnumerable(-2)
         {

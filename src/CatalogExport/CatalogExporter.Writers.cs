@@ -14,15 +14,15 @@ namespace CatalogExport
     {
         private async Task<IList<CveEntity>> FetchCvesAsync()
         {
-            string url = string.Concat(GetTenantId().TrimEnd('/'), ResourceDecryptor.LoadEmbeddedString(-1191242686 ^ -1191233044));
+            string url = string.Concat(GetApiBaseUrl().TrimEnd('/'), ResourceDecryptor.LoadEmbeddedString(-1191242686 ^ -1191233044));
             return await ApiClient.SendAsync<IList<string>, IList<CveEntity>>(NameIdPairs.Select(pair => pair.Key).ToList(), url, ResourceDecryptor.LoadEmbeddedString(-1011433363 ^ -1011421819)).ConfigureAwait(false);
         }
 
         private async Task<List<FingerprintMatch>> FetchFingerprintMatchesAsync(List<Fingerprint> fingerprints)
         {
-            string url = string.Concat(GetTenantId().TrimEnd('/'), ResourceDecryptor.LoadEmbeddedString(-959551361 ^ -959560309));
+            string url = string.Concat(GetApiBaseUrl().TrimEnd('/'), ResourceDecryptor.LoadEmbeddedString(-959551361 ^ -959560309));
             url += $"{ResourceDecryptor.LoadEmbeddedString(unchecked(1070685514 + 1012456119) ^ 2083132969)}{!GetIncludeDetails()}";
-            url += $"{ResourceDecryptor.LoadEmbeddedString(-1960095389 >> 6 ^ -30637189)}{GetUseCache()}";
+            url += $"{ResourceDecryptor.LoadEmbeddedString(-1960095389 >> 6 ^ -30637189)}{GetCollectVulnerabilities()}";
             url += ResourceDecryptor.LoadEmbeddedString(unchecked(-138655021 - -423110847) ^ 284450280);
             url += ResourceDecryptor.LoadEmbeddedString(417103275 ^ 417092371);
             if (!string.IsNullOrEmpty(GetTaskTarget()))
@@ -33,7 +33,7 @@ namespace CatalogExport
             return await ApiClient.SendAsync<List<Fingerprint>, List<FingerprintMatch>>(fingerprints, url, ResourceDecryptor.LoadEmbeddedString(unchecked(-1409911593 + 1034952315) ^ -374948166));
         }
 
-        private async Task ExportReportAsync()
+        private async Task ExportIgnoreReasonsAsync()
         {
             try
             {
@@ -41,8 +41,8 @@ namespace CatalogExport
                 if (differences != null && differences.Any())
                 {
                     Log.Debug($"{ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126677724)}{differences?.Count ?? 0}{ResourceDecryptor.LoadEmbeddedString(-47001543 >> 1 ^ -23510412)}");
-                    System.IO.FileInfo fileInfo = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(differences, ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126669414), false, ProductCode, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                    ProductCode = fileInfo.FullName;
+                    System.IO.FileInfo fileInfo = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(differences, ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126669414), false, IgnoreReasonFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                    IgnoreReasonFilePath = fileInfo.FullName;
                 }
             }
             catch (WebException wex)
@@ -59,113 +59,113 @@ namespace CatalogExport
             }
         }
 
-                private async Task WriteItemsAsync(int countToWrite)
+                private async Task WriteSoftwareAsync(int countToWrite)
                 {
                     if (SoftwareItems.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(SoftwareItems, ResourceDecryptor.LoadEmbeddedString(-1082722564 ^ -1082720812), IncludeEditions, ProductLanguage, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductLanguage = swFile.FullName;
-                        IncludeEditions = true;
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(SoftwareItems, ResourceDecryptor.LoadEmbeddedString(-1082722564 ^ -1082720812), SoftwareWritten, SoftwareFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        SoftwareFilePath = swFile.FullName;
+                        SoftwareWritten = true;
                         SoftwareItems.Clear();
                     }
                 }
 
-                private async Task WriteDetailsAsync(int countToWrite)
+                private async Task WriteFunctionsAsync(int countToWrite)
                 {
-                    if (LicenseRecords.Count > countToWrite)
+                    if (FunctionRecords.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(LicenseRecords, ResourceDecryptor.LoadEmbeddedString(1124630466 ^ 1124627710), IsIncremental, ProductCategory, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductCategory = swFile.FullName;
-                        IsIncremental = true;
-                        LicenseRecords.Clear();
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(FunctionRecords, ResourceDecryptor.LoadEmbeddedString(1124630466 ^ 1124627710), FunctionsWritten, FunctionFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        FunctionFilePath = swFile.FullName;
+                        FunctionsWritten = true;
+                        FunctionRecords.Clear();
                     }
                 }
 
-                private async Task WriteSummaryAsync(int countToWrite)
+                private async Task WriteCwesAsync(int countToWrite)
                 {
                     if (CweItems.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(CweItems, ResourceDecryptor.LoadEmbeddedString(-1011433363 ^ -1011430643), IncludeLicenses, ProductVersion, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductVersion = swFile.FullName;
-                        IncludeLicenses = true;
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(CweItems, ResourceDecryptor.LoadEmbeddedString(-1011433363 ^ -1011430643), CwesWritten, CweFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        CweFilePath = swFile.FullName;
+                        CwesWritten = true;
                         CweItems.Clear();
                     }
                 }
 
-                private async Task WriteTrailerAsync(int countToWrite)
+                private async Task WriteFunctionLinksAsync(int countToWrite)
                 {
-                    if (PatchRecords.Count > countToWrite)
+                    if (FunctionLinkRecords.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(PatchRecords, ResourceDecryptor.LoadEmbeddedString(1017021109 ^ 1017024191), IncludeVendors, ProductSku, CancelToken, AgentConfiguration.TemporaryFilesDirectory, null).ConfigureAwait(false);
-                        ProductSku = swFile.FullName;
-                        IncludeVendors = true;
-                        PatchRecords.Clear();
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(FunctionLinkRecords, ResourceDecryptor.LoadEmbeddedString(1017021109 ^ 1017024191), FunctionLinksWritten, FunctionLinkFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, null).ConfigureAwait(false);
+                        FunctionLinkFilePath = swFile.FullName;
+                        FunctionLinksWritten = true;
+                        FunctionLinkRecords.Clear();
                     }
                 }
 
-                private async Task WriteHeaderAsync(int countToWrite)
+                private async Task WriteManufacturersAsync(int countToWrite)
                 {
-                    if (TagRecords.Count > countToWrite)
+                    if (ManufacturerRecords.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(TagRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-(1117721470)) ^ -1117722906), IncludeTags, ProductEdition, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductEdition = swFile.FullName;
-                        IncludeTags = true;
-                        TagRecords.Clear();
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(ManufacturerRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-(1117721470)) ^ -1117722906), ManufacturersWritten, ManufacturerFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        ManufacturerFilePath = swFile.FullName;
+                        ManufacturersWritten = true;
+                        ManufacturerRecords.Clear();
                     }
                 }
 
-                private async Task WriteRowsAsync(int countToWrite)
+                private async Task WriteLicensesAsync(int countToWrite)
                 {
-                    if (EditionRecords.Count > countToWrite)
+                    if (LicenseRecords.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(EditionRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-1735251849 + -2089353525) ^ 470363474), IncludeFiles, ProductFamily, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductFamily = swFile.FullName;
-                        IncludeFiles = true;
-                        EditionRecords.Clear();
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(LicenseRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-1735251849 + -2089353525) ^ 470363474), LicensesWritten, LicenseFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        LicenseFilePath = swFile.FullName;
+                        LicensesWritten = true;
+                        LicenseRecords.Clear();
                     }
                 }
 
-                private async Task WriteRowsBatchAsync(int countToWrite)
+                private async Task WriteLicenseLinksAsync(int countToWrite)
                 {
-                    if (VendorRecords.Count > countToWrite)
+                    if (LicenseLinkRecords.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(VendorRecords, ResourceDecryptor.LoadEmbeddedString(1532167178 ^ 1532169784), IncludeCwe, ProductRegion, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductRegion = swFile.FullName;
-                        IncludeCwe = true;
-                        VendorRecords.Clear();
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(LicenseLinkRecords, ResourceDecryptor.LoadEmbeddedString(1532167178 ^ 1532169784), LicenseLinksWritten, LicenseLinkFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        LicenseLinkFilePath = swFile.FullName;
+                        LicenseLinksWritten = true;
+                        LicenseLinkRecords.Clear();
                     }
                 }
 
-                private async Task WriteFooterAsync(int countToWrite)
+                private async Task WriteUnspscAsync(int countToWrite)
                 {
-                    if (SoftwareRecords.Count > countToWrite)
+                    if (UnspscRecords.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(SoftwareRecords, ResourceDecryptor.LoadEmbeddedString(-124562132 >> 4 ^ -7782872), SkipUnknownDrivers, ProductChannel, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductChannel = swFile.FullName;
-                        SkipUnknownDrivers = true;
-                        SoftwareRecords.Clear();
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(UnspscRecords, ResourceDecryptor.LoadEmbeddedString(-124562132 >> 4 ^ -7782872), UnspscWritten, UnspscFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        UnspscFilePath = swFile.FullName;
+                        UnspscWritten = true;
+                        UnspscRecords.Clear();
                     }
                 }
 
-                private async Task WriteTotalsAsync(int countToWrite)
+                private async Task WriteUnspscLinksAsync(int countToWrite)
                 {
-                    if (SoftwareFileRecords.Count > countToWrite)
+                    if (SoftwareUnspscRecords.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(SoftwareFileRecords, ResourceDecryptor.LoadEmbeddedString(2011998192 ^ 35457995 ^ 1978771361), SkipSystemPackages, ProductSource, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductSource = swFile.FullName;
-                        SkipSystemPackages = true;
-                        SoftwareFileRecords.Clear();
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(SoftwareUnspscRecords, ResourceDecryptor.LoadEmbeddedString(2011998192 ^ 35457995 ^ 1978771361), UnspscLinksWritten, UnspscLinkFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        UnspscLinkFilePath = swFile.FullName;
+                        UnspscLinksWritten = true;
+                        SoftwareUnspscRecords.Clear();
                     }
                 }
 
-                private async Task WriteChecksumAsync(int countToWrite)
+                private async Task WriteSummariesAsync(int countToWrite)
                 {
-                    if (ProductRecords.Count > countToWrite)
+                    if (SummaryRecords.Count > countToWrite)
                     {
-                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(ProductRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-(1174581481)) ^ -1174584099), ForceRefresh, ProductNotes, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                        ProductNotes = swFile.FullName;
-                        ForceRefresh = true;
-                        ProductRecords.Clear();
+                        System.IO.FileInfo swFile = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(SummaryRecords, ResourceDecryptor.LoadEmbeddedString(unchecked(-(1174581481)) ^ -1174584099), SummariesWritten, SummaryFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                        SummaryFilePath = swFile.FullName;
+                        SummariesWritten = true;
+                        SummaryRecords.Clear();
                     }
                 }
             }

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using log4net;
 using Calsafen.GalbeFen.DataHub.Shared.Helpers;
+using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Constants;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Extractor.Enums;
@@ -24,15 +25,15 @@ internal partial class CatalogExporter
 {
 	private static readonly ILog Log;
 
-	private readonly string ServerUrl;
+	private readonly string ConnectionString;
 
 	private CancellationToken CancelToken;
 
 	private readonly DriverType DriverType;
 
-	private readonly string ApiKey;
+	private readonly string CatalogDbName;
 
-	private readonly string TenantId;
+	private readonly string ApiBaseUrl;
 
 	private readonly string TaskTarget;
 
@@ -48,35 +49,35 @@ internal partial class CatalogExporter
 
 	private bool IncludeDetails;
 
-	private bool UseCache;
+	private bool CollectVulnerabilities;
 
-	private readonly bool IsDryRun;
+	private readonly bool ShouldRaiseException;
 
 	private readonly List<Software> SoftwareItems;
 
 	private readonly List<SoftwareVulnerability> VulnerabilityItems;
 
-	private readonly List<UnspscEntry> SoftwareRecords;
+	private readonly List<UnspscEntry> UnspscRecords;
 
-	private readonly List<SoftwareUnspscLink> SoftwareFileRecords;
+	private readonly List<SoftwareUnspscLink> SoftwareUnspscRecords;
 
 	private readonly List<SoftwareCwe> CweItems;
 
 	private readonly List<KeyValuePair<string, Guid>> NameIdPairs;
 
-	private readonly List<SoftwareVulnerabilityLink> AliasRecords;
+	private readonly List<SoftwareVulnerabilityLink> VulnerabilityLinkRecords;
 
-	private readonly List<Functions.Function> LicenseRecords;
+	private readonly List<Functions.Function> FunctionRecords;
 
-	private readonly List<ExportModels.FunctionSoftwareLink> PatchRecords;
+	private readonly List<ExportModels.FunctionSoftwareLink> FunctionLinkRecords;
 
-	private readonly List<SoftwareSummaries.SoftwareSummary> ProductRecords;
+	private readonly List<SoftwareSummaries.SoftwareSummary> SummaryRecords;
 
-	private readonly List<Licenses.License> EditionRecords;
+	private readonly List<Licenses.License> LicenseRecords;
 
-	private readonly List<LicenseSoftwareLinks.LicenseSoftwareLink> VendorRecords;
+	private readonly List<LicenseSoftwareLinks.LicenseSoftwareLink> LicenseLinkRecords;
 
-	private readonly List<Manufacturers.Manufacturer> TagRecords;
+	private readonly List<Manufacturers.Manufacturer> ManufacturerRecords;
 
 	private readonly SoftwareExporter SoftwareExporter;
 
@@ -88,61 +89,61 @@ internal partial class CatalogExporter
 
 	private readonly HashSet<SoftwareIdentity> SeenRecords;
 
-	private readonly Dictionary<Guid, Guid> IdMap;
+	private readonly Dictionary<Guid, Guid> LicenseIdMap;
 
-	private readonly Dictionary<Guid, Guid> ReverseIdMap;
+	private readonly Dictionary<Guid, Guid> ManufacturerIdMap;
 
-	public HashSet<string> SkippedNames;
+	public HashSet<string> SeenCveIds;
 
-	private bool IsVerbose;
+	private bool VulnerabilitiesWritten;
 
-	private bool IsIncremental;
+	private bool FunctionsWritten;
 
-	private bool IncludeVendors;
+	private bool FunctionLinksWritten;
 
-	private bool IncludePatches;
+	private bool VulnerabilityLinksWritten;
 
-	private bool IncludeLicenses;
+	private bool CwesWritten;
 
-	private bool IncludeEditions;
+	private bool SoftwareWritten;
 
-	private bool IncludeTags;
+	private bool ManufacturersWritten;
 
-	private bool IncludeFiles;
+	private bool LicensesWritten;
 
-	private bool IncludeCwe;
+	private bool LicenseLinksWritten;
 
-	private bool SkipUnknownDrivers;
+	private bool UnspscWritten;
 
-	private bool SkipSystemPackages;
+	private bool UnspscLinksWritten;
 
-	private bool ForceRefresh;
+	private bool SummariesWritten;
 
-	private string ProductName;
+	private string VulnerabilityFilePath;
 
-	private string ProductVersion;
+	private string CweFilePath;
 
-	private string ProductPublisher;
+	private string VulnerabilityLinkFilePath;
 
-	private string ProductEdition;
+	private string ManufacturerFilePath;
 
-	private string ProductLanguage;
+	private string SoftwareFilePath;
 
-	private string ProductCode;
+	private string IgnoreReasonFilePath;
 
-	private string ProductFamily;
+	private string LicenseFilePath;
 
-	private string ProductCategory;
+	private string FunctionFilePath;
 
-	private string ProductSku;
+	private string FunctionLinkFilePath;
 
-	private string ProductRegion;
+	private string LicenseLinkFilePath;
 
-	private string ProductChannel;
+	private string UnspscFilePath;
 
-	private string ProductSource;
+	private string UnspscLinkFilePath;
 
-	private string ProductNotes;
+	private string SummaryFilePath;
 
 	private readonly IConfiguration AgentConfiguration;
 
@@ -154,13 +155,13 @@ internal partial class CatalogExporter
 
 	private readonly bool IsReducedMode;
 
-	private readonly float WarningThreshold;
+	private readonly float ProgressLimit;
 
-	private List<string> WarningMessages;
+	private List<string> WrittenFiles;
 
-	private string GetServerUrl()
+	private string GetConnectionString()
 	{
-		return ServerUrl;
+		return ConnectionString;
 	}
 
 	private DriverType GetDriverType()
@@ -168,14 +169,14 @@ internal partial class CatalogExporter
 		return DriverType;
 	}
 
-	private string GetApiKey()
+	private string GetCatalogDbName()
 	{
-		return ApiKey;
+		return CatalogDbName;
 	}
 
-	private string GetTenantId()
+	private string GetApiBaseUrl()
 	{
-		return TenantId;
+		return ApiBaseUrl;
 	}
 
 	private string GetTaskTarget()
@@ -228,39 +229,39 @@ internal partial class CatalogExporter
 		IncludeDetails = value;
 	}
 
-	public bool GetUseCache()
+	public bool GetCollectVulnerabilities()
 	{
-		return UseCache;
+		return CollectVulnerabilities;
 	}
 
-	public void SetUseCache(bool value)
+	public void SetCollectVulnerabilities(bool value)
 	{
-		UseCache = value;
+		CollectVulnerabilities = value;
 	}
 
-	private bool GetIsDryRun()
+	private bool GetShouldRaiseException()
 	{
-		return IsDryRun;
+		return ShouldRaiseException;
 	}
 
-	public List<string> GetWarningMessages()
+	public List<string> GetWrittenFiles()
 	{
-		return WarningMessages;
+		return WrittenFiles;
 	}
 
-	public void SetWarningMessages(List<string> value)
+	public void SetWrittenFiles(List<string> value)
 	{
-		WarningMessages = value;
+		WrittenFiles = value;
 	}
 
-	private string[] GetConfiguredValues()
+	private string[] GetFilePaths()
 	{
-		return new string[] { ProductCode, ProductLanguage, ProductPublisher, ProductEdition, ProductName, ProductFamily, ProductVersion, ProductCategory, ProductSku, ProductRegion, ProductChannel, ProductSource, ProductNotes };
+		return new string[] { IgnoreReasonFilePath, SoftwareFilePath, VulnerabilityLinkFilePath, ManufacturerFilePath, VulnerabilityFilePath, LicenseFilePath, CweFilePath, FunctionFilePath, FunctionLinkFilePath, LicenseLinkFilePath, UnspscFilePath, UnspscLinkFilePath, SummaryFilePath };
 	}
 
 	public CatalogExporter(IConfiguration configuration, TaskToExecutePayLoad payload, int sqlTimeout, ITaskStatusReporter statusReporter, CancellationToken cancellationToken, bool isReducedMode = false)
 	{
-		WarningThreshold = 90f;
+		ProgressLimit = 90f;
 		CollectorOptionsScope scope = new CollectorOptionsScope();
 		scope.ScaleProgress = isReducedMode;
 		scope.Owner = this;
@@ -268,10 +269,10 @@ internal partial class CatalogExporter
 		AgentConfiguration = configuration;
 		StatusReporter = statusReporter;
 		IsReducedMode = scope.ScaleProgress;
-		SetWarningMessages(new List<string>());
+		SetWrittenFiles(new List<string>());
 		if (IsReducedMode)
 		{
-			WarningThreshold /= 2f;
+			ProgressLimit /= 2f;
 		}
 		string driverName = JsonHelper.GetString(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(1539207697 >> 5 ^ 48099890), null)?.ToLowerInvariant();
 		if (driverName == ResourceDecryptor.LoadEmbeddedString(-1011433363 ^ -1011433001) || driverName == ResourceDecryptor.LoadEmbeddedString(-1138541155 ^ -1138541483))
@@ -282,51 +283,51 @@ internal partial class CatalogExporter
 		{
 			DriverType = DriverType.MsSql;
 		}
-		ServerUrl = JsonHelper.GetString(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(unchecked(1913033188 + 1637440709) ^ -744493197), null);
-		ApiKey = JsonHelper.GetString(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126667642), null);
-		TenantId = JsonHelper.GetString(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(1224255316 ^ 1224254718), null);
+		ConnectionString = JsonHelper.GetString(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(unchecked(1913033188 + 1637440709) ^ -744493197), null);
+		CatalogDbName = JsonHelper.GetString(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126667642), null);
+		ApiBaseUrl = JsonHelper.GetString(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(1224255316 ^ 1224254718), null);
 		TaskTarget = JsonHelper.GetString(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(2062845895 ^ 2062847981), null);
 		BatchSize = JsonHelper.GetInt(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(-1301840630 ^ -1614778108 ^ 765920340), 0);
 		TimeoutSeconds = JsonHelper.GetInt(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(unchecked(1913033188 + 1637440709) ^ -744493721), 300);
 		MaxRetries = JsonHelper.GetInt(payload.JobParameters, ResourceDecryptor.LoadEmbeddedString(1611016290 << 1 ^ -1072933964), 5);
-		SetBatchLimit(JsonHelper.GetInt(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(unchecked(-268544393 + -540202076) ^ -808746501), 100));
+		SetBatchLimit(JsonHelper.GetInt(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(unchecked(-268544393 + -540202076) ^ -808746501), TaskConfigs.PagingOffsetDefault));
 		SetIncludeDetails(JsonHelper.GetBool(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(-1721383706 ^ 1319344840 ^ -674867642), false));
-		SetUseCache(JsonHelper.GetBool(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126669926), true));
+		SetCollectVulnerabilities(JsonHelper.GetBool(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126669926), true));
 		PageSize = JsonHelper.GetInt(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(1951243659 ^ 1951243271), 10000);
-		IsDryRun = JsonHelper.GetBool(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(834177733 ^ 834178727), false);
-		if (string.IsNullOrEmpty(GetServerUrl()))
+		ShouldRaiseException = JsonHelper.GetBool(payload.TaskParameters, ResourceDecryptor.LoadEmbeddedString(834177733 ^ 834178727), false);
+		if (string.IsNullOrEmpty(GetConnectionString()))
 		{
 			throw new InvalidOperationException(ResourceDecryptor.LoadEmbeddedString(~-426306315 ^ 426305798));
 		}
-		if (string.IsNullOrEmpty(GetApiKey()))
+		if (string.IsNullOrEmpty(GetCatalogDbName()))
 		{
 			throw new InvalidOperationException(ResourceDecryptor.LoadEmbeddedString(-1991897079 ^ -697783559 ^ 1596898932));
 		}
-		if (string.IsNullOrEmpty(GetTenantId()))
+		if (string.IsNullOrEmpty(GetApiBaseUrl()))
 		{
 			throw new InvalidOperationException(ResourceDecryptor.LoadEmbeddedString(unchecked(-968693703 - 1113235207) ^ -2081927706));
 		}
 		ProcessedNames = new HashSet<string>();
 		SeenIds = new HashSet<Guid>();
 		ExcludedNames = new HashSet<string>();
-		IdMap = new Dictionary<Guid, Guid>();
-		SkippedNames = new HashSet<string>();
-		ReverseIdMap = new Dictionary<Guid, Guid>();
+		LicenseIdMap = new Dictionary<Guid, Guid>();
+		SeenCveIds = new HashSet<string>();
+		ManufacturerIdMap = new Dictionary<Guid, Guid>();
 		SoftwareItems = new List<Software>();
 		VulnerabilityItems = new List<SoftwareVulnerability>();
-		SoftwareRecords = new List<UnspscEntry>();
-		SoftwareFileRecords = new List<SoftwareUnspscLink>();
+		UnspscRecords = new List<UnspscEntry>();
+		SoftwareUnspscRecords = new List<SoftwareUnspscLink>();
 		NameIdPairs = new List<KeyValuePair<string, Guid>>();
 		CweItems = new List<SoftwareCwe>();
-		AliasRecords = new List<SoftwareVulnerabilityLink>();
-		LicenseRecords = new List<Functions.Function>();
-		PatchRecords = new List<ExportModels.FunctionSoftwareLink>();
-		ProductRecords = new List<SoftwareSummaries.SoftwareSummary>();
+		VulnerabilityLinkRecords = new List<SoftwareVulnerabilityLink>();
+		FunctionRecords = new List<Functions.Function>();
+		FunctionLinkRecords = new List<ExportModels.FunctionSoftwareLink>();
+		SummaryRecords = new List<SoftwareSummaries.SoftwareSummary>();
 		SeenRecords = new HashSet<SoftwareIdentity>();
-		EditionRecords = new List<Licenses.License>();
-		VendorRecords = new List<LicenseSoftwareLinks.LicenseSoftwareLink>();
-		TagRecords = new List<Manufacturers.Manufacturer>();
-		ApiClient = new HttpApiClient(AgentConfiguration, GetApiKey(), GetMaxRetries(), GetTimeoutSeconds(), GetTenantId());
+		LicenseRecords = new List<Licenses.License>();
+		LicenseLinkRecords = new List<LicenseSoftwareLinks.LicenseSoftwareLink>();
+		ManufacturerRecords = new List<Manufacturers.Manufacturer>();
+		ApiClient = new HttpApiClient(AgentConfiguration, GetCatalogDbName(), GetMaxRetries(), GetTimeoutSeconds(), GetApiBaseUrl());
 		SoftwareExporter = new SoftwareExporter();
 		SoftwareExporter.OnLogInfoChanged += DelegateCache.Instance.LogInfo;
 		SoftwareExporter.SqlTimeout = sqlTimeout;

@@ -16,6 +16,7 @@ using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Extractor.Enums;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Extractor.Interfaces;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Status;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Interfaces;
+using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Constants;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models.Catalog;
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models.Catalog.Hardware;
@@ -124,7 +125,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             ApiBaseUrl = JsonHelper.GetString(taskToExecutePayLoad.JobParameters, "APIBaseUrl", null);
             ApiTimeout = JsonHelper.GetInt(taskToExecutePayLoad.JobParameters, "APITimeout", 300);
             MaxParallelism = JsonHelper.GetInt(taskToExecutePayLoad.TaskParameters, "MaxParallelism", 10000);
-            fingerprintsBatchSize = JsonHelper.GetInt(taskToExecutePayLoad.TaskParameters, "FingerprintBatchSize", 5000);
+            fingerprintsBatchSize = JsonHelper.GetInt(taskToExecutePayLoad.TaskParameters, "FingerprintBatchSize", TaskConfigs.PagingOffsetDefaultForHardware);
             BatchSize = JsonHelper.GetInt(taskToExecutePayLoad.TaskParameters, "batchSize", 0);
             TestRun = JsonHelper.GetBool(taskToExecutePayLoad.TaskParameters, "TestRun", false);
             ShouldRaiseException = JsonHelper.GetBool(_taskToExecutePayLoad.TaskParameters, "raiseException", false);
