@@ -21,7 +21,7 @@ namespace CatalogExport
 			string columnName = column.ColumnName;
 			if (tableName == ResourceDecryptor.LoadEmbeddedString(unchecked(-1735251849 + -2089353525) ^ 470363474))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch17;
+				dataTypes = ColumnTypeMaps.SoftwareLicense;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(1249068218 >> 4 ^ 78067829))
 				{
 					column.IsUnique = true;
@@ -35,7 +35,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(1532167178 ^ 1532169784))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch20;
+				dataTypes = ColumnTypeMaps.SoftwareLicenseRelation;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(-1813208317 ^ -1676303951 ^ 267980428) || columnName == ResourceDecryptor.LoadEmbeddedString(-681995684 >> 5 ^ -21311542))
 				{
 					column.IsUnique = false;
@@ -45,7 +45,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(unchecked(-(1117721470)) ^ -1117722906))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch19;
+				dataTypes = ColumnTypeMaps.SoftwareManufacturer;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(1036221724 << 6 ^ 1893679484))
 				{
 					column.IsUnique = true;
@@ -59,7 +59,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(417103275 ^ 417101591))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch13;
+				dataTypes = ColumnTypeMaps.SoftwareVulnerabilityRelation;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(817030638 ^ 817031574) || columnName == ResourceDecryptor.LoadEmbeddedString(-1191242686 ^ -1191241958))
 				{
 					column.IsPrimaryKey = true;
@@ -69,7 +69,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(987776648 >> 5 ^ 30869710))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch14;
+				dataTypes = ColumnTypeMaps.SoftwareVulnerability;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(1249068218 >> 4 ^ 78067763))
 				{
 					column.IsPrimaryKey = true;
@@ -86,7 +86,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(unchecked(-(-1086706778)) ^ 1086709618))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch21;
+				dataTypes = ColumnTypeMaps.Software;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(-248719136 << 1 ^ -497438056))
 				{
 					column.IsPrimaryKey = true;
@@ -116,7 +116,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(2008413902 ^ 2008415730))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch15;
+				dataTypes = ColumnTypeMaps.SoftwareFunction;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(~226693431 ^ -226696278))
 				{
 					column.IsPrimaryKey = true;
@@ -126,7 +126,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(unchecked(866666893 + -1910620575) ^ -1043952498))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch16;
+				dataTypes = ColumnTypeMaps.SoftwareCwe;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(unchecked(866666893 + -1910620575) ^ -1043952792))
 				{
 					column.IsPrimaryKey = true;
@@ -136,7 +136,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(-124562132 >> 4 ^ -7782872))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch10;
+				dataTypes = ColumnTypeMaps.SoftwareUnspsc;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(1852444779 ^ 1005633311 ^ 1436198956))
 				{
 					column.IsPrimaryKey = true;
@@ -146,7 +146,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(2011998192 ^ 35457995 ^ 1978771361))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch11;
+				dataTypes = ColumnTypeMaps.SoftwareUnspscRelation;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(741152849 ^ 741154569) || columnName == ResourceDecryptor.LoadEmbeddedString(unchecked(866666893 + -1910620575) ^ -1043954506))
 				{
 					column.IsPrimaryKey = true;
@@ -156,7 +156,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(unchecked(-(1174581481)) ^ -1174584099))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch08;
+				dataTypes = ColumnTypeMaps.SoftwareCatalogSoftwareMapping;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(718436658 ^ 718435400) || columnName == ResourceDecryptor.LoadEmbeddedString(966853037 ^ 966855693))
 				{
 					column.IsPrimaryKey = true;
@@ -195,7 +195,7 @@ namespace CatalogExport
 			}
 			else if (tableName == ResourceDecryptor.LoadEmbeddedString(-1082722564 ^ -1082721172))
 			{
-				dataTypes = ColumnTypeMaps.ColumnTypesBatch18;
+				dataTypes = ColumnTypeMaps.IgnoreReason;
 				if (columnName == ResourceDecryptor.LoadEmbeddedString(unchecked(-1735251849 + -2089353525) ^ 470363990))
 				{
 					column.IsPrimaryKey = true;

@@ -27,8 +27,8 @@ namespace DeviceHardwareCsvExport
     {
         private static readonly ILog Logger = LogManager.GetLogger(typeof(DeviceHardwareRelationsExtractor));
         private string _filePath;
-        private bool _isFileNameDynamic;
-        private readonly DriverType _outputType;
+        private bool _fileCreated;
+        private readonly DriverType _driverType;
         private readonly int _timeout;
         private readonly int _maxFileSize;
         private readonly int _maxRecordCount;
@@ -41,7 +41,7 @@ namespace DeviceHardwareCsvExport
         private List<string> _paths;
         private float _progress;
 
-        private DriverType OutputType => _outputType;
+        private DriverType DriverType => _driverType;
         private int Timeout => _timeout;
         private int MaxFileSize => _maxFileSize;
         private string ConnectionString => _connectionString;
@@ -78,11 +78,11 @@ namespace DeviceHardwareCsvExport
             _maxRecordCount = JsonHelper.GetInt(collectorTask.TaskParameters, ParameterNames.FileExportMaxRecordCount, 10_000_000);
             _maxFileSize = JsonHelper.GetInt(collectorTask.TaskParameters, ParameterNames.FileExportMaxSizeMb, 10_000);
             SetCleanupPaths(new());
-            var outputFilter = JsonHelper.GetString(collectorTask.JobParameters, "drivertype", null)?.ToLowerInvariant();
-            if (outputFilter == "mysql" || outputFilter == "mariadb")
-                _outputType = DriverType.MariaDb;
+            var driverType = JsonHelper.GetString(collectorTask.JobParameters, "drivertype", null)?.ToLowerInvariant();
+            if (driverType == "mysql" || driverType == "mariadb")
+                _driverType = DriverType.MariaDb;
             else
-                _outputType = DriverType.SqlServer;
+                _driverType = DriverType.SqlServer;
             _connectionString = JsonHelper.GetString(collectorTask.JobParameters, ParameterNames.ConnectionString, null);
 
             if (String.IsNullOrEmpty(ConnectionString))
@@ -172,7 +172,7 @@ namespace DeviceHardwareCsvExport
 
         private IAsyncEnumerable<IEnumerable<DeviceHardwareMatching>> GetMatchingBatches()
         {
-            return _exporter.PrepareDataForExportAsync(ConnectionString, Timeout, OutputType, GetMaxRecords(), 0, _jobCancellationToken);
+            return _exporter.PrepareDataForExportAsync(ConnectionString, Timeout, DriverType, GetMaxRecords(), 0, _jobCancellationToken);
         }
 
         /// <summary>
@@ -183,10 +183,10 @@ namespace DeviceHardwareCsvExport
             if (_data.Count <= countToWrite)
                 return;
 
-            FileInfo file = await CsvWriterReaderHelper.WriteRecordsAsync(_data, FileNameColumns.DeviceHardware, _isFileNameDynamic, _filePath, _jobCancellationToken, _configuration.TemporaryFilesDirectory, TableColumnDefinitionCallback).ConfigureAwait(false);
+            FileInfo file = await CsvWriterReaderHelper.WriteRecordsAsync(_data, FileNameColumns.DeviceHardware, _fileCreated, _filePath, _jobCancellationToken, _configuration.TemporaryFilesDirectory, TableColumnDefinitionCallback).ConfigureAwait(false);
 
             _filePath = file.FullName;
-            _isFileNameDynamic = true;
+            _fileCreated = true;
             _data.Clear();
         }
 
@@ -200,7 +200,7 @@ namespace DeviceHardwareCsvExport
             EtlColumnDataType type;
             if (table.TableName == FileNameColumns.DeviceHardware)
             {
-                schema = ColumnTypeMaps.ColumnTypesBatch09;
+                schema = ColumnTypeMaps.DeviceHardwareRelationsRow;
                 switch (column.ColumnName)
                 {
                     case "ComputerId":

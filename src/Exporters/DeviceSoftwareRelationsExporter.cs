@@ -53,20 +53,20 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                 var softwareRow = new List<SoftwareRow>();
                 foreach (var row in datatable!.Rows)
                 {
-                    Guid deviceId;
+                    Guid softwareId;
                     
                     if (driverType == DriverType.SqlServer)
                     {
-                        deviceId = (Guid)row["SoftwareId"];
+                        softwareId = (Guid)row["SoftwareId"];
                     }
                     else
                     {
-                        deviceId = Guid.Parse((string)(row["SoftwareId"]));
+                        softwareId = Guid.Parse((string)(row["SoftwareId"]));
                     }
 
                     var relationRow = new SoftwareRow
                     {
-                        SoftwareId = deviceId,
+                        SoftwareId = softwareId,
                         SoftwareMd5Hash = (string)row["SoftwareMd5Hash"]
                     };
                     softwareRow.Add(relationRow);
@@ -85,7 +85,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
             int total,
             [EnumeratorCancellation] CancellationToken cancellationToken = default)
         {
-            await foreach (var datatable in PrepareSoftwareRelationDataForExportAsyncInternal(sqlConnectionString, timeout, driverType, batchSize, total, cancellationToken).WithCancellation(cancellationToken))
+            await foreach (var datatable in PrepareSoftwareDataForExportAsyncInternal(sqlConnectionString, timeout, driverType, batchSize, total, cancellationToken).WithCancellation(cancellationToken))
             {
                 _onLogInfoChanged?.Invoke($"Processed {datatable?.Rows?.Count ?? 0} software relation records");
                 
@@ -106,7 +106,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
         }
 
         //============================================================
-        private async IAsyncEnumerable<EtlDataTable> PrepareSoftwareRelationDataForExportAsyncInternal(
+        private async IAsyncEnumerable<EtlDataTable> PrepareSoftwareDataForExportAsyncInternal(
             string sqlConnectionString,
             int timeout,
             DriverType driverType,

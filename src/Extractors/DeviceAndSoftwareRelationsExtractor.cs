@@ -17,15 +17,15 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
     public class DeviceAndSoftwareRelationsExtractor : Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors.Extractor.Interfaces.IExtractor
     {
         private static readonly ILog _log = LogManager.GetLogger(typeof(DeviceAndSoftwareRelationsExtractor));
-        private readonly string _serverAddress;
+        private readonly string _connectionString;
         private readonly IConfiguration _configuration;
         private readonly ITaskStatusReporter _reporter;
         private CancellationToken _cancellationToken;
         private List<ComputerSoftwareLinks.ComputerSoftwareLink> _computerAppList = new List<ComputerSoftwareLinks.ComputerSoftwareLink>();
         private readonly DriverType _driverType;
         public float Progress { get; set; } = 0;
-        private bool additionalFileCreated = false;
-        private string? additionalReportProcessFile;
+        private bool _csvFileCreated = false;
+        private string? _csvPath;
         private readonly int _devicesBatchSize;
         public int BatchSize { get; set; }
         private readonly int _scrollSize;
@@ -34,8 +34,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
 
         private readonly bool _splitProgress;
         private readonly float _stageProgress = 5;
-        private Dictionary<string, Guid> _softGuids = new Dictionary<string, Guid>();
-        private Dictionary<string, HashSet<string>> _softHardGuids = new Dictionary<string, HashSet<string>>();
+        private Dictionary<string, Guid> _softwareIdsByHash = new Dictionary<string, Guid>();
+        private Dictionary<string, HashSet<string>> _deviceIdsByHash = new Dictionary<string, HashSet<string>>();
 
         public DeviceAndSoftwareRelationsExtractor(IConfiguration configuration, TaskToExecutePayLoad taskToExecutePayLoad,
             ITaskStatusReporter reporter, CancellationToken cancellationToken, bool splitProgress = false)
@@ -57,8 +57,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                 "mysql" or "mariadb" => DriverType.MySql,
                 _ => DriverType.SqlServer
             };
-            _serverAddress = taskToExecutePayLoad.JobParameters.GetString("ConnectionString");
-            if (string.IsNullOrEmpty(_serverAddress))
+            _connectionString = taskToExecutePayLoad.JobParameters.GetString("ConnectionString");
+            if (string.IsNullOrEmpty(_connectionString))
             {
                 throw new InvalidOperationException("Server address is not set.");
             }
@@ -89,8 +89,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
 
             try
             {
-                _softGuids = new Dictionary<string, Guid>();
-                _softHardGuids = new Dictionary<string, HashSet<string>>();
+                _softwareIdsByHash = new Dictionary<string, Guid>();
+                _deviceIdsByHash = new Dictionary<string, HashSet<string>>();
                 var addedLinks = new HashSet<(string DeviceId, Guid SoftwareId)>();
 
                 await foreach (var softwareBatch in LoadDataFromDatabaseAsync().WithCancellation(_cancellationToken))
@@ -104,7 +104,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
 
                     foreach (var software in softwareBatch)
                     {
-                        _softGuids.TryAdd(software.SoftwareMd5Hash, software.SoftwareId);
+                        _softwareIdsByHash.TryAdd(software.SoftwareMd5Hash, software.SoftwareId);
                     }
                 }
 
@@ -119,22 +119,22 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
 
                     foreach (var software in softwareBatch)
                     {
-                        if (_softHardGuids.ContainsKey(software.SoftwareMd5Hash))
+                        if (_deviceIdsByHash.ContainsKey(software.SoftwareMd5Hash))
                         {
-                            _softHardGuids[software.SoftwareMd5Hash].Add(software.DeviceId);
+                            _deviceIdsByHash[software.SoftwareMd5Hash].Add(software.DeviceId);
                         }
                         else
                         {
-                            _softHardGuids.Add(software.SoftwareMd5Hash, new HashSet<string> { software.DeviceId });
+                            _deviceIdsByHash.Add(software.SoftwareMd5Hash, new HashSet<string> { software.DeviceId });
                         }
                     }
                 }
 
-                foreach (var (key, value) in _softGuids)
+                foreach (var (key, value) in _softwareIdsByHash)
                 {
-                    if (_softHardGuids.ContainsKey(key))
+                    if (_deviceIdsByHash.ContainsKey(key))
                     {
-                        foreach (var deviceId in _softHardGuids[key])
+                        foreach (var deviceId in _deviceIdsByHash[key])
                         {
                             var linkKey = (deviceId, value);
                             if (!addedLinks.Contains(linkKey))
@@ -152,7 +152,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
 
                 await WriteResultsToCsv().ConfigureAwait(false);
 
-                List<string> result = new List<string>() { additionalReportProcessFile! };
+                List<string> result = new List<string>() { _csvPath! };
                 return result;
 
             }
@@ -163,9 +163,9 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     var allCsvPaths = new List<string>();
                     // If and method already passed in list lets add them into list to cleanup
                     allCsvPaths.AddRange(CsvPaths);
-                    if (additionalReportProcessFile != null)
+                    if (_csvPath != null)
                     {
-                        allCsvPaths.Add(additionalReportProcessFile);
+                        allCsvPaths.Add(_csvPath);
                     }
 
                     foreach (var csvPath in allCsvPaths)
@@ -195,12 +195,12 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
 
         private IAsyncEnumerable<IEnumerable<SoftwareRow>> LoadDataFromDatabaseAsync() 
         {
-            return _exporter.PrepareDataForExportAsync(_serverAddress, _devicesBatchSize, _driverType, BatchSize, 0,
+            return _exporter.PrepareDataForExportAsync(_connectionString, _devicesBatchSize, _driverType, BatchSize, 0,
                 _cancellationToken);
         }
         private IAsyncEnumerable<IEnumerable<SoftwareRow>> LoadSoftwareDataFromDatabase() 
         {
-            return _exporter.PrepareSoftwareDataForExportAsync(_serverAddress, _devicesBatchSize, _driverType, BatchSize, 0,
+            return _exporter.PrepareSoftwareDataForExportAsync(_connectionString, _devicesBatchSize, _driverType, BatchSize, 0,
                 _cancellationToken);
         }
 
@@ -208,10 +208,10 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
         {
             if (_computerAppList.Count > countToWrite)
             {
-                var file = await CsvWriterReaderHelper.WriteRecordsAsync(_computerAppList, "DeviceSoftwareRelationsRow", additionalFileCreated!, additionalReportProcessFile!,
+                var file = await CsvWriterReaderHelper.WriteRecordsAsync(_computerAppList, "DeviceSoftwareRelationsRow", _csvFileCreated, _csvPath!,
                         _cancellationToken, _configuration.TemporaryFilesDirectory, LocalSetColumn).ConfigureAwait(false);
-                additionalReportProcessFile = file.FullName;
-                additionalFileCreated = true;
+                _csvPath = file.FullName;
+                _csvFileCreated = true;
                 _computerAppList.Clear();
             }
         }
@@ -223,7 +223,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             IDictionary<string, EtlColumnDataType>? vocabulary = null;
             if (table.TableName == "DeviceSoftwareRelationsRow")
             {
-                vocabulary = ColumnTypeMaps.ColumnTypesBatch12;
+                vocabulary = ColumnTypeMaps.DeviceSoftwareRelationsRow;
                 if (column.ColumnName == nameof(ComputerSoftwareLinks.ComputerSoftwareLink.ComputerId) || column.ColumnName == nameof(ComputerSoftwareLinks.ComputerSoftwareLink.SoftwareId))
                 {
                     column.IsUnique = false;

@@ -1,6 +1,6 @@
 using App.Etl.ColumnTypes;
 using DateFormatting;
-using UnspscCategory = UnspscCatalog.UnspscEntry;
+using UnspscCatalog;
 using HardwareProperties;
 using HardwarePropertyValues;
 using HardwareSummaries;
@@ -8,7 +8,7 @@ using HardwareUnspscLinks;
 using IgnoreReasons;
 using WebApiClient;
 using Newtonsoft.Json.Linq;
-using HardwareManufacturer = Manufacturers.Manufacturer;
+using Manufacturers;
 using Calsafen.ETL.Lib.Definition.DataTable;
 using Calsafen.ETL.Lib.Types;
 using Calsafen.GalbeFen.DataHub.Agent.Shared.Collectors;
@@ -60,21 +60,21 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
         private readonly bool ShouldRaiseException;
 
         private string hardwareCsvPath;
-        private string srMappingCsvPath;
-        private string uhwCsvPath;
+        private string manufacturerCsvPath;
+        private string hardwareUnspscCsvPath;
         private string unspscCsvPath;
-        private string hdPropCsvPath;
+        private string hardwarePropertyMappingCsvPath;
         private string hardwarePropertyCsvPath;
-        private string uhdCsvPath;
-        private string uhdMappingCsvPath;
+        private string unusedHardwareCsvPath;
+        private string unusedHardwareMappingCsvPath;
 
         private readonly List<HardwareRecord> hardwareRecords;
-        private readonly List<UnspscCategory> unspscRecords;
+        private readonly List<UnspscEntry> unspscRecords;
         private readonly List<HardwarePropertyValue> hardwarePropertyRecords;
-        private readonly List<HardwareManufacturer> manufacturerRecords;
+        private readonly List<Manufacturer> manufacturerRecords;
         private readonly List<HardwareUnspscLink> hardwareUnspscRecords;
         private readonly List<HardwareProperty> propertyRecords;
-        private readonly List<HardwareSummary> sglRecords;
+        private readonly List<HardwareSummary> unusedHardwareMappingRecords;
 
         private readonly Dictionary<Guid, Guid> processedModels;
         private readonly Dictionary<Guid, Guid> processedHardwareProducts;
@@ -95,7 +95,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
         private bool _firstHardwarePropertyWrite = false;
         private bool _firstUnusedMappingsWrite = false;
 
-        private string[] AllCsvPaths => new string[] { hardwareCsvPath, srMappingCsvPath, unspscCsvPath, uhwCsvPath, hdPropCsvPath, hardwarePropertyCsvPath, uhdMappingCsvPath, uhdCsvPath };
+        private string[] AllCsvPaths => new string[] { hardwareCsvPath, manufacturerCsvPath, unspscCsvPath, hardwareUnspscCsvPath, hardwarePropertyMappingCsvPath, hardwarePropertyCsvPath, unusedHardwareMappingCsvPath, unusedHardwareCsvPath };
 
         public List<string> CsvPaths { get; set; }
 
@@ -159,7 +159,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             manufacturerRecords = new();
             hardwarePropertyRecords = new();
             propertyRecords = new();
-            sglRecords = new();
+            unusedHardwareMappingRecords = new();
 
             processedHardwareSummaries = new();
 
@@ -189,10 +189,10 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
 
                     await _reporter.ReportProgressAsync(Progress).ConfigureAwait(false);
 
-                    var ignoredHardwares = new ConcurrentBag<HardwareFingerprint>();
+                    var fingerprints = new ConcurrentBag<HardwareFingerprint>();
                     Parallel.ForEach(hardwares, (hardware) =>
                     {
-                        ignoredHardwares.Add(new HardwareFingerprint
+                        fingerprints.Add(new HardwareFingerprint
                         {
                             Manufacturer = hardware.Manufacturer,
                             Model = hardware.Model,
@@ -210,15 +210,15 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                             requestPath += "&testRun=true";
                         }
 
-                        var apiFingerprintMatch = await apiClient.MatchFingerprintsAsync<HardwareFingerprint, HardwareMatchResult>(requestPath, ignoredHardwares.ToList()).ConfigureAwait(false);
+                        var apiFingerprintMatch = await apiClient.MatchFingerprintsAsync<HardwareFingerprint, HardwareMatchResult>(requestPath, fingerprints.ToList()).ConfigureAwait(false);
 
                         if (apiFingerprintMatch == null)
                         {
-                            Log.Debug($"Result of duplicates search is null. Search input was {ignoredHardwares.Count} hardwares");
+                            Log.Debug($"Result of duplicates search is null. Search input was {fingerprints.Count} hardwares");
                             continue;
                         }
 
-                        Log.Debug($"Found {apiFingerprintMatch.Count} duplicates out of {ignoredHardwares.Count} hardwares");
+                        Log.Debug($"Found {apiFingerprintMatch.Count} duplicates out of {fingerprints.Count} hardwares");
 
                         // Deduplicate
                         var deduplicated = new List<HardwareMatchResult>();
@@ -353,17 +353,17 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                                 };
 
                                 processedHardwareSummaries.Add(hardwareSummary.HardwareSummaryId);
-                                sglRecords.Add(hardwareSummary);
+                                unusedHardwareMappingRecords.Add(hardwareSummary);
                             }
 
                             _cancellationToken.ThrowIfCancellationRequested();
                             await CheckForUnspscCsvFlush(MaxParallelism).ConfigureAwait(false);
-                            await CheckForUhwCsvFlush(MaxParallelism).ConfigureAwait(false);
+                            await CheckForHardwareUnspscCsvFlush(MaxParallelism).ConfigureAwait(false);
                             await CheckForHardwareCsvFlush(MaxParallelism).ConfigureAwait(false);
                             await CheckForManufacturerCsvFlush(MaxParallelism).ConfigureAwait(false);
                             await CheckForHardwarePropertyMappingCsvFlush(MaxParallelism).ConfigureAwait(false);
                             await CheckForHardwarePropertyCsvFlush(MaxParallelism).ConfigureAwait(false);
-                            await CheckForUhdMappingCsvFlush(MaxParallelism).ConfigureAwait(false);
+                            await CheckForUnusedHardwareMappingCsvFlush(MaxParallelism).ConfigureAwait(false);
                         }
                     }
                     catch (WebException ex)
@@ -419,8 +419,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                 await CheckForHardwarePropertyMappingCsvFlush().ConfigureAwait(false);
                 await CheckForHardwarePropertyCsvFlush().ConfigureAwait(false);
                 await CheckForUnspscCsvFlush().ConfigureAwait(false);
-                await CheckForUhwCsvFlush().ConfigureAwait(false);
-                await CheckForUhdMappingCsvFlush().ConfigureAwait(false);
+                await CheckForHardwareUnspscCsvFlush().ConfigureAwait(false);
+                await CheckForUnusedHardwareMappingCsvFlush().ConfigureAwait(false);
 
                 foreach (var path in AllCsvPaths)
                 {
@@ -444,17 +444,17 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             {
                 try
                 {
-                    List<string> logFiles = new();
-                    logFiles.AddRange(CsvPaths);
+                    List<string> filesToDelete = new();
+                    filesToDelete.AddRange(CsvPaths);
                     foreach (var path in AllCsvPaths)
                     {
                         if (path != null)
                         {
-                            logFiles.Add(path);
+                            filesToDelete.Add(path);
                         }
                     }
 
-                    foreach (var path in logFiles)
+                    foreach (var path in filesToDelete)
                     {
                         try
                         {
@@ -487,8 +487,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                 {
                     Log.Debug($"Fetched {ignoreReasons?.Count ?? 0} ignore reasons from the catalog.");
 
-                    var csvFile = await ignoreReasons.WriteRecordsAsync("UnusedHardware", false, uhdCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                    uhdCsvPath = csvFile.FullName;
+                    var csvFile = await ignoreReasons.WriteRecordsAsync("UnusedHardware", false, unusedHardwareCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                    unusedHardwareCsvPath = csvFile.FullName;
                 }
             }
             catch (WebException ex)
@@ -518,15 +518,15 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             }
         }
 
-        private async Task CheckForUhdMappingCsvFlush(int countToWrite = 0)
+        private async Task CheckForUnusedHardwareMappingCsvFlush(int countToWrite = 0)
         {
-            if (sglRecords.Count > countToWrite)
+            if (unusedHardwareMappingRecords.Count > countToWrite)
             {
-                var csvFile = await sglRecords.WriteRecordsAsync("UnusedHardwareMapping", _firstUnusedMappingsWrite, uhdMappingCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                uhdMappingCsvPath = csvFile.FullName;
+                var csvFile = await unusedHardwareMappingRecords.WriteRecordsAsync("UnusedHardwareMapping", _firstUnusedMappingsWrite, unusedHardwareMappingCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                unusedHardwareMappingCsvPath = csvFile.FullName;
                 _firstUnusedMappingsWrite = true;
 
-                sglRecords.Clear();
+                unusedHardwareMappingRecords.Clear();
             }
         }
 
@@ -534,8 +534,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
         {
             if (manufacturerRecords.Count > countToWrite)
             {
-                var csvFile = await manufacturerRecords.WriteRecordsAsync("Manufacturer", _firstManufacturerWrite, srMappingCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                srMappingCsvPath = csvFile.FullName;
+                var csvFile = await manufacturerRecords.WriteRecordsAsync("Manufacturer", _firstManufacturerWrite, manufacturerCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                manufacturerCsvPath = csvFile.FullName;
                 _firstManufacturerWrite = true;
 
                 manufacturerRecords.Clear();
@@ -546,8 +546,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
         {
             if (hardwarePropertyRecords.Count > countToWrite)
             {
-                var csvFile = await hardwarePropertyRecords.WriteRecordsAsync("HardwareHardwareProperty", _firstHardwarePropertyMappingWrite, hdPropCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                hdPropCsvPath = csvFile.FullName;
+                var csvFile = await hardwarePropertyRecords.WriteRecordsAsync("HardwareHardwareProperty", _firstHardwarePropertyMappingWrite, hardwarePropertyMappingCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                hardwarePropertyMappingCsvPath = csvFile.FullName;
                 _firstHardwarePropertyMappingWrite = true;
 
                 hardwarePropertyRecords.Clear();
@@ -570,7 +570,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
         {
             if (unspscRecords.Count > countToWrite)
             {
-                var csvFile = await unspscRecords.WriteRecordsAsync<UnspscCategory>("Unspsc", _firstUnspscWrite, unspscCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                var csvFile = await unspscRecords.WriteRecordsAsync<UnspscEntry>("Unspsc", _firstUnspscWrite, unspscCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
                 unspscCsvPath = csvFile.FullName;
                 _firstUnspscWrite = true;
 
@@ -578,12 +578,12 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             }
         }
 
-        private async Task CheckForUhwCsvFlush(int countToWrite = 0)
+        private async Task CheckForHardwareUnspscCsvFlush(int countToWrite = 0)
         {
             if (hardwareUnspscRecords.Count > countToWrite)
             {
-                var csvFile = await hardwareUnspscRecords.WriteRecordsAsync("HardwareUnspsc", _firstHardwareUnspscWrite, uhwCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
-                uhwCsvPath = csvFile.FullName;
+                var csvFile = await hardwareUnspscRecords.WriteRecordsAsync("HardwareUnspsc", _firstHardwareUnspscWrite, hardwareUnspscCsvPath, _cancellationToken, _configuration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                hardwareUnspscCsvPath = csvFile.FullName;
                 _firstHardwareUnspscWrite = true;
 
                 hardwareUnspscRecords.Clear();
@@ -597,7 +597,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             switch (table.TableName)
             {
                 case "Hardware":
-                    columnTypes = ColumnTypeMaps.ColumnTypesBatch02;
+                    columnTypes = ColumnTypeMaps.Hardware;
                     switch (column.ColumnName)
                     {
                         case nameof(HardwareRecord.HardwareId):
@@ -626,8 +626,8 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     break;
 
                 case "Unspsc":
-                    columnTypes = ColumnTypeMaps.ColumnTypesBatch06;
-                    if (column.ColumnName == nameof(UnspscCategory.UnspscKey))
+                    columnTypes = ColumnTypeMaps.Unspsc;
+                    if (column.ColumnName == nameof(UnspscEntry.UnspscKey))
                     {
                         column.IsPrimaryKey = true;
                         column.IsUnique = true;
@@ -636,7 +636,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     break;
 
                 case "HardwareUnspsc":
-                    columnTypes = ColumnTypeMaps.ColumnTypesBatch07;
+                    columnTypes = ColumnTypeMaps.HardwareUnspsc;
                     if (column.ColumnName == nameof(HardwareUnspscLink.UnspscKey) || column.ColumnName == nameof(HardwareUnspscLink.HardwareId))
                     {
                         column.IsPrimaryKey = true;
@@ -646,7 +646,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     break;
 
                 case "UnusedHardwareMapping":
-                    columnTypes = ColumnTypeMaps.ColumnTypesBatch03;
+                    columnTypes = ColumnTypeMaps.UnusedHardwareMapping;
                     switch (column.ColumnName)
                     {
                         case nameof(HardwareSummary.HardwareSummaryId):
@@ -667,23 +667,23 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     break;
 
                 case "Manufacturer":
-                    columnTypes = ColumnTypeMaps.ColumnTypesBatch01;
+                    columnTypes = ColumnTypeMaps.Manufacturer;
                     switch (column.ColumnName)
                     {
-                        case nameof(HardwareManufacturer.ManufacturerId):
+                        case nameof(Manufacturer.ManufacturerId):
                             column.IsPrimaryKey = true;
                             column.IsUnique = true;
                             column.IsNullable = false;
                             break;
-                        case nameof(HardwareManufacturer.Name):
+                        case nameof(Manufacturer.Name):
                             column.IsNullable = false;
                             column.IsIndexed = true;
                             (table as EtlDataTableWithIndex)?.IndexColumns.Add(column);
                             break;
-                        case nameof(HardwareManufacturer.HomePage):
+                        case nameof(Manufacturer.HomePage):
                             column.IsNullable = true;
                             break;
-                        case nameof(HardwareManufacturer.CatalogManufacturerId):
+                        case nameof(Manufacturer.CatalogManufacturerId):
                             column.IsNullable = false;
                             column.IsUnique = true;
                             break;
@@ -691,7 +691,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     break;
 
                 case "HardwareHardwareProperty":
-                    columnTypes = ColumnTypeMaps.ColumnTypesBatch04;
+                    columnTypes = ColumnTypeMaps.HardwareHardwareProperty;
                     if (column.ColumnName == nameof(HardwarePropertyValue.HardwareId) || column.ColumnName == nameof(HardwarePropertyValue.PropertyId))
                     {
                         column.IsPrimaryKey = true;
@@ -701,7 +701,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     break;
 
                 case "HardwareProperty":
-                    columnTypes = ColumnTypeMaps.ColumnTypesBatch05;
+                    columnTypes = ColumnTypeMaps.HardwareProperty;
                     if (column.ColumnName == nameof(HardwareProperty.PropertyId))
                     {
                         column.IsPrimaryKey = true;
@@ -711,7 +711,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
                     break;
 
                 case "UnusedHardware":
-                    columnTypes = ColumnTypeMaps.ColumnTypesBatch18;
+                    columnTypes = ColumnTypeMaps.IgnoreReason;
                     switch (column.ColumnName)
                     {
                         case nameof(IgnoreReason.Id):
@@ -740,7 +740,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
             hardware.Support = manufacturerMatch.Support;
             if (!processedManufacturer.ContainsKey(manufacturerMatch.ManufacturerId.Value))
             {
-                var manufacturerRecord = new HardwareManufacturer
+                var manufacturerRecord = new Manufacturer
                 {
                     ManufacturerId = Guid.NewGuid(),
                     Name = manufacturerMatch.Name,
@@ -802,7 +802,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Extractors
         {
             if (unspsc != null)
             {
-                var unspscRecord = new UnspscCategory
+                var unspscRecord = new UnspscEntry
                 {
                     Title = unspsc.Title,
                     Definition = unspsc.Definition,
