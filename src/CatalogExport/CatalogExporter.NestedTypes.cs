@@ -47,8 +47,7 @@ namespace CatalogExport
             stateMachine.fingerprints = fingerprints;
             stateMachine.State = -1;
             stateMachine.Builder.Start(ref stateMachine);
-            System.Threading.Tasks.Task<System.Collections.Generic.List<SoftwareEntities.FingerprintMatch>> task = stateMachine.Builder.Task;
-            return task;
+            return stateMachine.Builder.Task;
         }
 
         static CatalogExporter()
@@ -83,7 +82,7 @@ namespace CatalogExport
 
             internal void LogInfo(string message)
             {
-                Log.Info((object)message);
+                Log.Info(message);
             }
 
             internal ushort GetConfidence(VersionMatching.VersionMatch match)
@@ -143,7 +142,7 @@ namespace CatalogExport
 
             internal void ReportProgress(string message, float progress)
             {
-                Log.Info((object)message);
+                Log.Info(message);
                 if (ScaleProgress && progress > 10f)
                 {
                     progress /= 2f;
@@ -180,7 +179,7 @@ namespace CatalogExport
 
             internal bool MatchesTarget(SoftwareIdentities.SoftwareIdentity identity)
             {
-                return identity.Equals((object)Target);
+                return identity.Equals(Target);
             }
         }
 
@@ -349,10 +348,9 @@ namespace CatalogExport
                             vulnerability.Score = cve.Scoring;
                             vulnerability.Published = cve.PublishDate.ToString(EmbeddedResources.Decoding.ResourceDecryptor.LoadEmbeddedString(-1407605051 ^ -1407602871));
                             vulnerability.Summary = cve.Summary;
-                            vulnerability.References = ((cve.References != null) ? string.Join(EmbeddedResources.Decoding.ResourceDecryptor.LoadEmbeddedString(1809550003 ^ 1809551587), (System.Collections.Generic.IEnumerable<string>)cve.References) : null);
+                            vulnerability.References = ((cve.References != null) ? string.Join(EmbeddedResources.Decoding.ResourceDecryptor.LoadEmbeddedString(1809550003 ^ 1809551587), cve.References) : null);
                             vulnerability.CveStatus = cve.Status;
-                            Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Tables.Software.SoftwareVulnerability row = vulnerability;
-                            list.Add(row);
+                            list.Add(vulnerability);
                         }
                     }
                     finally

@@ -9,9 +9,7 @@ namespace DateFormatting
 		{
 			if (date.HasValue)
 			{
-				DateTime? value = date;
-				DateTime now = DateTime.Now;
-				if ((value.HasValue ? new bool?(value.GetValueOrDefault() < now) : new bool?()).GetValueOrDefault())
+				if (date < DateTime.Now)
 				{
 					return "Expired";
 				}

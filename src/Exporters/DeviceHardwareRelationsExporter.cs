@@ -174,7 +174,7 @@ public class DeviceHardwareRelationsExporter
             connection = new MySqlConnection(sqlConnectionString);
             if (open)
             {
-                await ((MySqlConnection)connection).OpenAsync(cancellationToken);
+                await connection.OpenAsync(cancellationToken);
             }
         }
         else
@@ -182,7 +182,7 @@ public class DeviceHardwareRelationsExporter
             connection = new SqlConnection(sqlConnectionString);
             if (open)
             {
-                await ((SqlConnection)connection).OpenAsync(cancellationToken);
+                await connection.OpenAsync(cancellationToken);
             }
         }
 

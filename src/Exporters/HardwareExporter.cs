@@ -47,14 +47,14 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
 
                     if (driverType == DriverType.SqlServer)
                     {
-                        id = (Guid)tableRow[$"{NameOf.HardwareColumns.Uuid}"];
+                        id = (Guid)tableRow[NameOf.HardwareColumns.Uuid];
                     }
                     else
                     {
-                        id = Guid.Parse((string)tableRow[$"{NameOf.HardwareColumns.Uuid}"]);
+                        id = Guid.Parse((string)tableRow[NameOf.HardwareColumns.Uuid]);
                     }
 
-                    if (string.IsNullOrEmpty((string)tableRow[$"{NameOf.HardwareColumns.RawUuid}"]))
+                    if (string.IsNullOrEmpty((string)tableRow[NameOf.HardwareColumns.RawUuid]))
                     {
                         OnLogInfoChanged?.Invoke(
                             $"Time stamp Limitation Ignore: {id} not inserted. Exporter Excludes timestamps in this case.");
@@ -65,12 +65,12 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     var toAdd = new Hardware
                     {
                         Id = id,
-                        Model = (string)tableRow[$"{NameOf.HardwareColumns.Model}"]
+                        Model = (string)tableRow[NameOf.HardwareColumns.Model]
                     };
 
-                    if (!string.IsNullOrEmpty((string)tableRow[$"{NameOf.HardwareColumns.Manufacturer}"]))
+                    if (!string.IsNullOrEmpty((string)tableRow[NameOf.HardwareColumns.Manufacturer]))
                     {
-                        toAdd.Manufacturer = (string)tableRow[$"{NameOf.HardwareColumns.Manufacturer}"];
+                        toAdd.Manufacturer = (string)tableRow[NameOf.HardwareColumns.Manufacturer];
                     }
 
                     if (tableRow[NameOf.HardwareColumns.TypeHint] != null)

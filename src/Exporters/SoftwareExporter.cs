@@ -66,7 +66,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                         softwareId = Guid.Parse((string)row["Id"]);
                     }
 
-                    var item1 = new Software
+                    var software = new Software
                     {
                         Id = softwareId,
                         Name = (string)row["name"],
@@ -77,30 +77,30 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
 
                     if (!string.IsNullOrEmpty((string)row["publisher"]))
                     {
-                        item1.Property.Add(new Property("Publisher", (string)row["publisher"]));
+                        software.Property.Add(new Property("Publisher", (string)row["publisher"]));
                     }
 
                     if (!string.IsNullOrEmpty((string)row["edition"]))
                     {
-                        item1.Property.Add(new Property("Edition", (string)row["edition"]));
+                        software.Property.Add(new Property("Edition", (string)row["edition"]));
                     }
 
                     if (!string.IsNullOrEmpty((string)row["description"]))
                     {
-                        item1.Property.Add(new Property("Description", (string)row["description"]));
+                        software.Property.Add(new Property("Description", (string)row["description"]));
                     }
 
                     if (!string.IsNullOrEmpty((string)row["language"]))
                     {
-                        item1.Property.Add(new Property("LocaleID", (string)row["language"]));
+                        software.Property.Add(new Property("LocaleID", (string)row["language"]));
                     }
 
                     if (!string.IsNullOrEmpty((string)row["swidtag"]))
                     {
-                        item1.Property.Add(new Property("SwidTag", (string)row["swidtag"]));
+                        software.Property.Add(new Property("SwidTag", (string)row["swidtag"]));
                     }
 
-                    softwareList.Add(item1);
+                    softwareList.Add(software);
                 }
 
                 yield return softwareList;
@@ -152,36 +152,34 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                         OnProgressChanged.Invoke(message, fingerprintsProcessed / (float)fingerprintsToProcess * 100.0f);
                     }
 
-                    await using var sqlCommand1 = sqlConnection.CreateCommand();
+                    await using var pageCommand = sqlConnection.CreateCommand();
 
-                    sqlCommand1.CommandTimeout = SqlTimeout;
-
-                    var skipStatementCount = fingerprintsProcessed;
+                    pageCommand.CommandTimeout = SqlTimeout;
 
                     if (driverType == DriverType.MySql)
                     {
                         // MariaDB
-                        var skipCount = new MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = skipStatementCount };
+                        var skipCount = new MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = fingerprintsProcessed };
                         var takeCount = new MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = (total != 0 && total < fingerprintsBatchSize) ? total : fingerprintsBatchSize };
 
-                        sqlCommand1.Parameters.Add(skipCount);
-                        sqlCommand1.Parameters.Add(takeCount);
+                        pageCommand.Parameters.Add(skipCount);
+                        pageCommand.Parameters.Add(takeCount);
 
-                        sqlCommand1.CommandText = MariaDbQueries.SoftwareListWithOffset;
+                        pageCommand.CommandText = MariaDbQueries.SoftwareListWithOffset;
                     }
                     else
                     {
                         // SQL Server
-                        var skipCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = skipStatementCount };
+                        var skipCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = fingerprintsProcessed };
                         var takeCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = (total != 0 && total < fingerprintsBatchSize) ? total : fingerprintsBatchSize };
 
-                        sqlCommand1.Parameters.Add(skipCount);
-                        sqlCommand1.Parameters.Add(takeCount);
+                        pageCommand.Parameters.Add(skipCount);
+                        pageCommand.Parameters.Add(takeCount);
 
-                        sqlCommand1.CommandText = SqlServerQueries.SoftwareListWithOffset;
+                        pageCommand.CommandText = SqlServerQueries.SoftwareListWithOffset;
                     }
 
-                    var dbDataReader = await sqlCommand1.ExecuteReaderAsync(cancellationToken);
+                    var dbDataReader = await pageCommand.ExecuteReaderAsync(cancellationToken);
 
                     try
                     {
@@ -190,12 +188,12 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                         if (driverType == DriverType.MySql)
                         {
                             // MariaDB
-                            enumerator = new MariaDbDataRowReaderEnumerator((MySqlCommand)sqlCommand1, (MySqlDataReader)dbDataReader, false);
+                            enumerator = new MariaDbDataRowReaderEnumerator((MySqlCommand)pageCommand, (MySqlDataReader)dbDataReader, false);
                         }
                         else
                         {
                             // SQL Server
-                            enumerator = new SqlServerDataRowReaderEnumerator((Microsoft.Data.SqlClient.SqlCommand)sqlCommand1, (Microsoft.Data.SqlClient.SqlDataReader)dbDataReader, false);
+                            enumerator = new SqlServerDataRowReaderEnumerator((Microsoft.Data.SqlClient.SqlCommand)pageCommand, (Microsoft.Data.SqlClient.SqlDataReader)dbDataReader, false);
                         }
 
                         var table = new EtlDataTable("Software", StringComparison.OrdinalIgnoreCase);

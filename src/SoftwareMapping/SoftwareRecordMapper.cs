@@ -1,4 +1,5 @@
 using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters.Model;
+using Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Models.Catalog.Software;
 using EmbeddedResources.Decoding;
 
 using System;
@@ -54,19 +55,19 @@ namespace SoftwareMapping
 			switch (evidence.ToLower())
 			{
 				case "add-remove programs":
-					return 3;
+					return (ushort)FingerprintType.Msi;
 				case "arp":
-					return 4;
+					return (ushort)FingerprintType.AddRemovePrograms;
 				case "awk":
-					return 6;
+					return (ushort)FingerprintType.Swidtag;
 				case "deployment":
-					return 7;
+					return (ushort)FingerprintType.OperatingSystem;
 				case "central_data_store":
-					return 5;
+					return (ushort)FingerprintType.NonWindows;
 				case "manual":
-					return 9;
+					return (ushort)FingerprintType.File;
 				default:
-					return evidence.ToLower() == ResourceDecryptor.LoadEmbeddedString(-1407605051 ^ -1407605241) ? (ushort)5 : (ushort)0;
+					return evidence.ToLower() == ResourceDecryptor.LoadEmbeddedString(-1407605051 ^ -1407605241) ? (ushort)FingerprintType.NonWindows : (ushort)0;
 			}
 		}
 	}

@@ -100,7 +100,7 @@ public class Software
     public string? CommercialModel { get; set; }
 
 
-    //Ec-10816 add lastmodification dates of parent objects
+    // Last modification dates of the parent objects
     [DataMember(Name = nameof(VersionLastModificationDate))]
     public DateTime? VersionLastModificationDate { get; set; }
     [DataMember(Name = nameof(ProductLastModificationDate))]
