@@ -37,11 +37,11 @@ namespace CatalogExport
         {
             try
             {
-                List<IgnoreReason>? differences = await ApiClient.FetchItemsAsync(ResourceDecryptor.LoadEmbeddedString(-47001543 >> 1 ^ -23509246)).ConfigureAwait(false);
-                if (differences != null && differences.Any())
+                List<IgnoreReason>? ignoreReasons = await ApiClient.FetchItemsAsync(ResourceDecryptor.LoadEmbeddedString(-47001543 >> 1 ^ -23509246)).ConfigureAwait(false);
+                if (ignoreReasons != null && ignoreReasons.Any())
                 {
-                    Log.Debug($"{ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126677724)}{differences?.Count ?? 0}{ResourceDecryptor.LoadEmbeddedString(-47001543 >> 1 ^ -23510412)}");
-                    System.IO.FileInfo fileInfo = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(differences, ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126669414), false, IgnoreReasonFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
+                    Log.Debug($"{ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126677724)}{ignoreReasons?.Count ?? 0}{ResourceDecryptor.LoadEmbeddedString(-47001543 >> 1 ^ -23510412)}");
+                    System.IO.FileInfo fileInfo = await Calsafen.GalbeFen.DataHub.Shared.Helpers.CsvWriterReaderHelper.WriteRecordsAsync(ignoreReasons, ResourceDecryptor.LoadEmbeddedString(1126668022 ^ 1126669414), false, IgnoreReasonFilePath, CancelToken, AgentConfiguration.TemporaryFilesDirectory, ConfigureColumn).ConfigureAwait(false);
                     IgnoreReasonFilePath = fileInfo.FullName;
                 }
             }

@@ -82,13 +82,13 @@ namespace WebApiClient
         {
             var address = $"{baseUri.TrimEnd('/')}/{endpointUrl.TrimStart('/')}";
 
-            var programMatches = await SendAsync<List<IgnoreReasonModel>, List<IgnoreReasonModel>>(null, address, HttpMethod.Post);
+            var ignoreReasons = await SendAsync<List<IgnoreReasonModel>, List<IgnoreReasonModel>>(null, address, HttpMethod.Post);
 
             try
             {
-                if (programMatches != null && programMatches.Any())
+                if (ignoreReasons != null && ignoreReasons.Any())
                 {
-                    return programMatches.Select(pm => new IgnoreReason
+                    return ignoreReasons.Select(pm => new IgnoreReason
                     {
                         Id = pm.Id,
                         Title = pm.Title
