@@ -229,7 +229,7 @@ namespace CatalogExport
 			{
 				if (productMatch.UnspscClass != null)
 				{
-					if (!ExcludedNames.Contains(productMatch.UnspscClass.Key))
+					if (!ProcessedUnspscKeys.Contains(productMatch.UnspscClass.Key))
 					{
 						UnspscEntry item = new UnspscEntry
 						{
@@ -238,7 +238,7 @@ namespace CatalogExport
 							UnspscKey = productMatch.UnspscClass.Key,
 							Title = productMatch.UnspscClass.Title
 						};
-						ExcludedNames.Add(productMatch.UnspscClass.Key);
+						ProcessedUnspscKeys.Add(productMatch.UnspscClass.Key);
 						list.Add(item);
 					}
 					if (!skipSoftwareLink)
@@ -252,7 +252,7 @@ namespace CatalogExport
 				}
 				if (productMatch.UnspscCommodity != null)
 				{
-					if (!ExcludedNames.Contains(productMatch.UnspscCommodity.Key))
+					if (!ProcessedUnspscKeys.Contains(productMatch.UnspscCommodity.Key))
 					{
 						UnspscEntry item2 = new UnspscEntry
 						{
@@ -261,7 +261,7 @@ namespace CatalogExport
 							UnspscKey = productMatch.UnspscCommodity.Key,
 							Title = productMatch.UnspscCommodity.Title
 						};
-						ExcludedNames.Add(productMatch.UnspscCommodity.Key);
+						ProcessedUnspscKeys.Add(productMatch.UnspscCommodity.Key);
 						list.Add(item2);
 					}
 					if (!skipSoftwareLink)

@@ -83,7 +83,7 @@ internal partial class CatalogExporter
 
 	private readonly HashSet<string> ProcessedNames;
 
-	private readonly HashSet<string> ExcludedNames;
+	private readonly HashSet<string> ProcessedUnspscKeys;
 
 	private readonly HashSet<Guid> SeenIds;
 
@@ -309,7 +309,7 @@ internal partial class CatalogExporter
 		}
 		ProcessedNames = new HashSet<string>();
 		SeenIds = new HashSet<Guid>();
-		ExcludedNames = new HashSet<string>();
+		ProcessedUnspscKeys = new HashSet<string>();
 		LicenseIdMap = new Dictionary<Guid, Guid>();
 		SeenCveIds = new HashSet<string>();
 		ManufacturerIdMap = new Dictionary<Guid, Guid>();
