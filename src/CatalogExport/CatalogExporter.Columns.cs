@@ -231,15 +231,14 @@ namespace CatalogExport
 				{
 					if (!ProcessedUnspscKeys.Contains(productMatch.UnspscClass.Key))
 					{
-						UnspscEntry item = new UnspscEntry
+						list.Add(new UnspscEntry
 						{
 							Type = productMatch.UnspscClass.Type,
 							Definition = productMatch.UnspscClass.Definition,
 							UnspscKey = productMatch.UnspscClass.Key,
 							Title = productMatch.UnspscClass.Title
-						};
+						});
 						ProcessedUnspscKeys.Add(productMatch.UnspscClass.Key);
-						list.Add(item);
 					}
 					if (!skipSoftwareLink)
 					{
@@ -254,15 +253,14 @@ namespace CatalogExport
 				{
 					if (!ProcessedUnspscKeys.Contains(productMatch.UnspscCommodity.Key))
 					{
-						UnspscEntry item2 = new UnspscEntry
+						list.Add(new UnspscEntry
 						{
 							Type = productMatch.UnspscCommodity.Type,
 							Definition = productMatch.UnspscCommodity.Definition,
 							UnspscKey = productMatch.UnspscCommodity.Key,
 							Title = productMatch.UnspscCommodity.Title
-						};
+						});
 						ProcessedUnspscKeys.Add(productMatch.UnspscCommodity.Key);
-						list.Add(item2);
 					}
 					if (!skipSoftwareLink)
 					{
