@@ -125,7 +125,7 @@ namespace WebApiClient
         /// <param name="url">Location of the service that should be called.</param>
         /// <param name="httpMethod">HTTP method that should be used</param>
         /// <returns>Response of the Web API.</returns>
-        internal async Task<TOutput> SendAsync<TInput, TOutput>(TInput input, string url, string httpMethod = "POST")
+        internal async Task<TOutput> SendAsync<TInput, TOutput>(TInput input, string url, string httpMethod = HttpMethod.Post)
         {
             var currentTry = 1;
             do
@@ -134,7 +134,7 @@ namespace WebApiClient
                 {
                     var httpWebRequest = CreateRequest(url, httpMethod);
 
-                    if (httpMethod.Equals(Calsafen.GalbeFen.DataHub.Agent.Shared.HttpMethod.Post, StringComparison.OrdinalIgnoreCase))
+                    if (httpMethod.Equals(HttpMethod.Post, StringComparison.OrdinalIgnoreCase))
                     {
                         await using var requestStream = httpWebRequest.GetRequestStream();
 
