@@ -38,9 +38,11 @@ public static class SqlServerQueries
 
     private static readonly Syntax _sqlSyntax = Syntax.SqlServer;
 
-    public static readonly string SoftwareCount = @"SELECT 
+    public static readonly string SoftwareCount = $@"SELECT 
     COUNT(*) 
-    FROM " + _sqlSyntax.GetEscapedName((SqlName)_softwareTable);
+    FROM {_sqlSyntax.GetEscapedName((SqlName)_softwareTable)} 
+    WHERE {_sqlSyntax.GetEscapedName((SqlName)_softwareIdColumn)} IS NOT NULL 
+    AND {_sqlSyntax.GetEscapedName((SqlName)_computerIdColumn)} IS NOT NULL";
 
     public static readonly string SoftwareRelationsCount = $@"SELECT 
     COUNT(*) 

@@ -132,7 +132,7 @@ namespace DeviceHardwareCsvExport
                     });
                     _data.AddRange(matches);
 
-                    await ExportToDHF(MaxFileSize).ConfigureAwait(false);
+                    await ExportToDHF(GetMaxRecords()).ConfigureAwait(false);
                 }
 
                 await ExportToDHF().ConfigureAwait(false);

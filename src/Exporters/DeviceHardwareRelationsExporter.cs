@@ -118,13 +118,13 @@ public class DeviceHardwareRelationsExporter
             {
                 viewCommand.CommandText = MariaDbQueries.HardwareRelationsListWithOffset;
                 viewCommand.Parameters.Add(new MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = offset });
-                viewCommand.Parameters.Add(new MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != 0 && total < batchSize ? total : batchSize });
+                viewCommand.Parameters.Add(new MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != 0 && total - offset < batchSize ? total - offset : batchSize });
             }
             else
             {
                 viewCommand.CommandText = SqlServerQueries.HardwareRelationsListWithOffset;
                 viewCommand.Parameters.Add(new SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = offset });
-                viewCommand.Parameters.Add(new SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != 0 && total < batchSize ? total : batchSize });
+                viewCommand.Parameters.Add(new SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != 0 && total - offset < batchSize ? total - offset : batchSize });
             }
 
             await using DbDataReader viewReader = await viewCommand.ExecuteReaderAsync(cancellationToken);

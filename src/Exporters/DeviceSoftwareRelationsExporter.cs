@@ -157,13 +157,13 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     if (driverType == DriverType.MariaDb)
                     {
                         SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = currentItem });
-                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != default && total < batchSize ? total : batchSize });
+                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != default && total - currentItem < batchSize ? total - currentItem : batchSize });
                         SoftwareCommand.CommandText = MariaDbQueries.SoftwareHashAndDeviceIdWithOffset;
                     }
                     else
                     {
                         SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = currentItem });
-                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != default && total < batchSize ? total : batchSize });
+                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != default && total - currentItem < batchSize ? total - currentItem : batchSize });
                         SoftwareCommand.CommandText = SqlServerQueries.SoftwareHashAndDeviceIdWithOffset;
                     }
 
@@ -266,13 +266,13 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     if (driverType == DriverType.MariaDb)
                     {
                         SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = currentItem });
-                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != default && total < batchSize ? total : batchSize });
+                        SoftwareCommand.Parameters.Add(new MySqlConnector.MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = total != default && total - currentItem < batchSize ? total - currentItem : batchSize });
                         SoftwareCommand.CommandText = MariaDbQueries.SoftwareRelationsListWithOffset;
                     }
                     else
                     {
                         SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = currentItem });
-                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != default && total < batchSize ? total : batchSize });
+                        SoftwareCommand.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = total != default && total - currentItem < batchSize ? total - currentItem : batchSize });
                         SoftwareCommand.CommandText = SqlServerQueries.SoftwareRelationsListWithOffset;
                     }
 

@@ -148,7 +148,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     MySqlParameter mariaDbParameterBatchLimit = new MySqlParameter()
                     {
                         ParameterName = WellKnownNames.SqlParameterLimit,
-                        Value = total != 0 && total < fingerprintsBatchSize ? total : fingerprintsBatchSize
+                        Value = total != 0 && total - index < fingerprintsBatchSize ? total - index : fingerprintsBatchSize
                     };
                     dbCommand.Parameters.Add(mariaDbParameterBatchOffset);
                     dbCommand.Parameters.Add(mariaDbParameterBatchLimit);
@@ -165,7 +165,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     var sqlParameterBatchLimit = new SqlParameter()
                     {
                         ParameterName = WellKnownNames.SqlParameterLimit,
-                        SqlValue = total != 0 && total < fingerprintsBatchSize ? total : fingerprintsBatchSize
+                        SqlValue = total != 0 && total - index < fingerprintsBatchSize ? total - index : fingerprintsBatchSize
                     };
                     dbCommand.Parameters.Add(sqlParameterBatchOffset);
                     dbCommand.Parameters.Add(sqlParameterBatchLimit);

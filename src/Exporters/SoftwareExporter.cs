@@ -160,7 +160,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     {
                         // MariaDB
                         var skipCount = new MySqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, Value = fingerprintsProcessed };
-                        var takeCount = new MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = (total != 0 && total < fingerprintsBatchSize) ? total : fingerprintsBatchSize };
+                        var takeCount = new MySqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, Value = (total != 0 && total - fingerprintsProcessed < fingerprintsBatchSize) ? total - fingerprintsProcessed : fingerprintsBatchSize };
 
                         pageCommand.Parameters.Add(skipCount);
                         pageCommand.Parameters.Add(takeCount);
@@ -171,7 +171,7 @@ namespace Calsafen.GalbeFen.DataHub.Collectors.Catalog.NG.Exporters
                     {
                         // SQL Server
                         var skipCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterOffset, SqlValue = fingerprintsProcessed };
-                        var takeCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = (total != 0 && total < fingerprintsBatchSize) ? total : fingerprintsBatchSize };
+                        var takeCount = new Microsoft.Data.SqlClient.SqlParameter { ParameterName = WellKnownNames.SqlParameterLimit, SqlValue = (total != 0 && total - fingerprintsProcessed < fingerprintsBatchSize) ? total - fingerprintsProcessed : fingerprintsBatchSize };
 
                         pageCommand.Parameters.Add(skipCount);
                         pageCommand.Parameters.Add(takeCount);

@@ -168,8 +168,9 @@ namespace WebApiClient
                         {
                             return JsonConvert.DeserializeObject<TOutput>(responseAsJson);
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            Log.ErrorFormat("Could not read the response of '{0}': {1}", url, ex.Message);
                             return default;
                         }
                     }

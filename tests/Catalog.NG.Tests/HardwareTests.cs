@@ -72,6 +72,30 @@ INSERT INTO hardware (id, rawUuid, manufacturer, model, typeHint, ovaId) VALUES
     }
 
     [Fact]
+    public async Task A_batchSize_that_is_not_a_multiple_of_the_fingerprint_batch_reads_no_more_hardware_than_it()
+    {
+        using var inventory = new Inventory(Rows);
+
+        var files = await inventory.RunAsync(inventory.Job(api.Url), new JObject { ["type"] = "Hardware", ["batchSize"] = 3, ["FingerprintBatchSize"] = 2 });
+
+        Assert.Equal(new[] { "b0000000-0000-4000-8000-000000000001", "b0000000-0000-4000-8000-000000000002", "b0000000-0000-4000-8000-000000000003" },
+            files["UnusedHardwareMapping"].Select(m => m["HardwareSummaryId"]).OrderBy(id => id));
+    }
+
+    [Fact]
+    public async Task An_api_answer_that_cannot_be_read_is_logged_as_an_error()
+    {
+        using var inventory = new Inventory(Rows);
+        using var answering = CatalogApiFixture.Answering("/IdentifyHardware", "{}");
+        var appender = new log4net.Appender.MemoryAppender();
+        log4net.Config.BasicConfigurator.Configure(log4net.LogManager.GetRepository(typeof(HardwareTests).Assembly), appender);
+
+        await inventory.RunAsync(inventory.Job(answering.Url), new JObject { ["type"] = "Hardware" });
+
+        Assert.Contains(appender.GetEvents(), e => e.Level == log4net.Core.Level.Error && e.RenderedMessage.StartsWith("Could not read the response of '" + answering.Url + "/IdentifyHardware"));
+    }
+
+    [Fact]
     public async Task A_failing_api_batch_fails_the_task_unless_raiseException_is_set()
     {
         using var inventory = new Inventory(Rows);

@@ -80,6 +80,17 @@ INSERT INTO tbl (id, gUID, deviceId, hash, name, evidence, version, publisher, l
     }
 
     [Fact]
+    public async Task A_batchSize_that_is_not_a_multiple_of_the_fingerprint_batch_reads_no_more_software_than_it()
+    {
+        using var inventory = new Inventory(Rows);
+
+        var files = await inventory.RunAsync(inventory.Job(api.Url), new JObject { ["type"] = "Software", ["batchSize"] = 3, ["fingerprintBatchSize"] = 2 });
+
+        Assert.Equal(new[] { "a0000000-0000-4000-8000-000000000001", "a0000000-0000-4000-8000-000000000002", "a0000000-0000-4000-8000-000000000003" },
+            files["SoftwareCatalogSoftwareMapping"].Select(m => m["SoftwareSummaryId"]).OrderBy(id => id));
+    }
+
+    [Fact]
     public async Task A_match_skipped_for_a_fingerprint_already_taken_does_not_hold_back_its_other_fingerprints()
     {
         using var inventory = new Inventory(Rows);
